@@ -1,0 +1,14 @@
+using FenroRo.ViewModels.Authy;
+
+namespace FenroRo.Views.Authy;
+public partial class ForgotPasswordPage : ContentPage
+{
+	/// <summary>
+	/// Injected view model supplies Email, ForCommand, GotoLoginPageCommand and IsNotBusy bindings.
+	/// </summary>
+	public ForgotPasswordPage(ForgotPasswordViewmodel viewmodel)
+	{
+		InitializeComponent();
+		this.BindingContext = viewmodel;
+	}
+}
