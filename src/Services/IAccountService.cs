@@ -1,4 +1,3 @@
-using FenroRo.Utilities;
 using System.Net.Http.Json;
 using SharedModels;
 using Newtonsoft.Json;

@@ -1,5 +1,4 @@
 using System.Net.Http.Json;
-using FenroRo.Utilities;
 using Newtonsoft.Json;
 using SharedModels;
 using SharedModels.ReportModel;

@@ -1,4 +1,3 @@
-using FenroRo.Utilities;
 using SharedModels;
 
 using System.Collections.Generic;

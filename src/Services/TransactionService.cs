@@ -1,4 +1,3 @@
-using FenroRo.Utilities;
 using Newtonsoft.Json;
 using SharedModels;
 using System.Net.Http.Json;

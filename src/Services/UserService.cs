@@ -1,4 +1,3 @@
-using FenroRo.Utilities;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using SharedModels;

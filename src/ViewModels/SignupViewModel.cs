@@ -10,7 +10,7 @@ namespace FenroRo.ViewModels;
 public partial class SignupViewModel : BaseViewModel
 {
     /// <summary>
-    /// Assigned once in the constructor; nothing in this class calls it yet.
+    /// Assigned once in the constructor; SignUp sends the form through it.
     /// </summary>
     readonly IAuthyService _authyService;
 
@@ -29,6 +29,37 @@ public partial class SignupViewModel : BaseViewModel
     {
         _authyService = authyService;
         
+    }
+
+    [RelayCommand]
+    async Task SignUp()
+    {
+        if (IsBusy)
+            return;
+        try
+        {
+            IsBusy = true;
+            RegisterDto = new RegisterDto
+            {
+                Username = Username,
+                Password = Password,
+                ConfirmPassword = ConfirmPassword,
+                FirstName = FirstName,
+                LastName = LastName,
+                Email = Email,
+                Phone = Phone
+            };
+            var response = await _authyService.SignUp(RegisterDto, OwnPaybill);
+            await Shell.Current.DisplayAlert("Response", response.Message ?? "", "OK");
+        }
+        catch (Exception ex)
+        {
+            await Shell.Current.DisplayAlert("Error", $"Error msg: {ex.Message}", "OK");
+        }
+        finally
+        {
+            IsBusy = false;
+        }
     }
 
     /// <summary>

@@ -1,7 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using FenroRo.Services;
-using valbenor.Auth;
 using valbenor.Services;
 using SharedModels;
 using SharedModels.Announcements;

@@ -27,7 +27,7 @@ namespace FenroRo.ViewModels.Authy
             _mapper = mapper;
             _userService = userService;
             // Started without awaiting, so the constructor does not wait for the role check.
-            _ = IsAdminRole();
+            IsAdminRole();
         }
 
         [RelayCommand]

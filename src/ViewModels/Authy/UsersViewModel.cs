@@ -65,7 +65,7 @@ namespace FenroRo.ViewModels.Authy
                     IsBusy = false;
                     IsRefreshing = false;
                    // The role check is re-run after every load, whether it succeeded or failed.
-                   _ = IsAdminRole();
+                   IsAdminRole();
 
                 }
             });

@@ -1,0 +1,12 @@
+using FenroRo.ViewModels;
+
+namespace FenroRo.Views;
+
+public partial class LoginPage : ContentPage
+{
+    public LoginPage(LoginViewModel viewModel)
+    {
+        InitializeComponent();
+        BindingContext = viewModel;
+    }
+}
