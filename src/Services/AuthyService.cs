@@ -155,6 +155,7 @@ namespace FenroRo.Services
         public async Task<ResponseManager> ForgotPassword(string email)
         {
             using var client = new HttpClient();
+            client.BaseAddress = App.url;
             var httpContent = new StringContent(JsonConvert.SerializeObject(email), Encoding.UTF8, "application/json");
             var response = await client.PostAsync($"/api/Auth/ForgetPassword", httpContent);
             var apiResponse = response.Content.ReadAsStringAsync().Result;
@@ -188,6 +189,7 @@ namespace FenroRo.Services
             }
 
             using var client = new HttpClient();
+            client.BaseAddress = App.url;
             var httpContent = new StringContent(JsonConvert.SerializeObject(registerDto), Encoding.UTF8, "application/json");
             using var response = await client.PostAsync($"/api/Auth/register", httpContent);
             var apiResponse = response.Content.ReadAsStringAsync().Result;

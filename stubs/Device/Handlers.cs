@@ -51,12 +51,13 @@ public sealed class PhoneShellHandler : PhoneViewHandler
     {
         base.ConnectHandler(platformView);
         Shell.PropertyChanged += OnChanged;
-        Realize();
+        Shell.Dispatcher.Dispatch(Realize);
     }
 
     void OnChanged(object? sender, PropertyChangedEventArgs e)
     {
-        if (e.PropertyName is nameof(Shell.CurrentItem) or nameof(ShellItem.CurrentItem)) Realize();
+        // Posted, as the platform inflates the new page on a later turn of the UI loop.
+        if (e.PropertyName is nameof(Shell.CurrentItem) or nameof(ShellItem.CurrentItem)) Shell.Dispatcher.Dispatch(Realize);
     }
 
     void Realize()
