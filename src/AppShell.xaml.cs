@@ -21,7 +21,6 @@ public partial class AppShell : Shell
         Routing.RegisterRoute("SignUpPage", typeof(Views.SignUpPage));
         Routing.RegisterRoute("ForgotPasswordPage", typeof(Views.Authy.ForgotPasswordPage));
         Routing.RegisterRoute("SignOutPage", typeof(Views.SignOutPage ));
-        Routing.RegisterRoute("TransactionsPage", typeof(Views.TransactionsPage));
         // Detail and edit pages are not in the flyout, so they are reachable only through these
         // route names. A GoToAsync string must match a name exactly, including case, as in
         // "TransStatuspage".

@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 
 namespace FenroRo.ViewModels
 {
-    [QueryProperty(nameof(SearchParam), "searchParam")]
+    [QueryProperty(nameof(SearchParam), nameof(SearchParam))]
     public partial class SearchTxnViewModel : BaseViewModel
     {
         public ObservableCollection<DetailedTransactionDto> SearchedTxns { get; } = new ();
@@ -25,11 +25,10 @@ namespace FenroRo.ViewModels
         public SearchTxnViewModel(ITransactionService transactionService)
         {
             _transactionService = transactionService;
-
-            // Runs before the query property is applied, so the first search uses a null
-            // SearchParam.
-            SearchTxn();
         }
+
+        // The first search runs once Shell has applied the SearchParam query property.
+        partial void OnSearchParamChanged(SearchParam value) => SearchTxn();
 
 
         [RelayCommand]

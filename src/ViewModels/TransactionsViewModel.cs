@@ -402,6 +402,14 @@ namespace FenroRo.ViewModels
         }
 
 
+        /// <summary>
+        /// A double tap on a row force-reverses it through the details page's own command, after
+        /// the same confirmation.
+        /// </summary>
+        [RelayCommand]
+        void ForceReversal(DetailedTransactionDto detailedTransactionDto) =>
+            new TxnDetailsViewModel(_transactionService, null) { DetailedTransactionDto = detailedTransactionDto }.ForceReversalCommand.Execute(null);
+
         [RelayCommand]
         private async Task SearchTxn(DetailedTransactionDto detailedTransactionDto)
         {

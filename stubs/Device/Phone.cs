@@ -168,7 +168,7 @@ public sealed class Phone
                 await shell.GoToAsync("//" + content.Route); return null;
             case "back":
                 if (shell.Navigation.NavigationStack.Count < 2) return "nothing to go back to";
-                await shell.GoToAsync(".."); return null;
+                await shell.Navigation.PopAsync(); return null;  // the hardware back button
             case "yes": case "no": case "ok":
                 if (!_alerts.TryDequeue(out var alert)) return "no alert is open";
                 alert.SetResult(verb == "yes"); return null;

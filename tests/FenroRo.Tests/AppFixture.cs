@@ -24,6 +24,16 @@ public sealed class AppFixture : IAsyncLifetime
         Api = _server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>()!.Addresses.First();
     }
 
+    /// Puts the seed's records back, so each test starts from the same data.
+    public AppFixture Reseed()
+    {
+        var seed = Data.Load(Path.Combine(AppContext.BaseDirectory, "seed.json"));
+        foreach (var list in typeof(Data).GetProperties().Where(p => p.CanWrite && p.PropertyType.IsGenericType))
+            list.SetValue(Data, list.GetValue(seed));
+        Data.MinAppVersion = seed.MinAppVersion;
+        return this;
+    }
+
     public async Task DisposeAsync() => await _server.DisposeAsync();
 
     /// A phone with its own preferences file (or the one given, to restart with a saved session).

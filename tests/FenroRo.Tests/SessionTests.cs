@@ -4,8 +4,11 @@ using SharedModels;
 
 namespace FenroRo.Tests;
 
-public class SessionTests(AppFixture app) : IClassFixture<AppFixture>
+public class SessionTests : IClassFixture<AppFixture>
 {
+    readonly AppFixture app;
+    public SessionTests(AppFixture fixture) => app = fixture.Reseed();
+
     static string Prefs() => Path.Combine(Path.GetTempPath(), $"fenroro-test-{Guid.NewGuid():N}.json");
 
     [Fact]
