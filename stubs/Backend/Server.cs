@@ -199,7 +199,7 @@ public static class Server
         }));
         app.MapPut("/api/Transaction/{id:int}", Read<UpdateTransactionModelDto>((h, u, d) =>
         {
-            if (Visible(u).FirstOrDefault(t => t.Id == d.Id) is not { } txn) return Results.NotFound($"No transaction {d.Id}");
+            if (Visible(u).FirstOrDefault(t => t.Id == d.Id) is not { } txn) return Results.Text($"No transaction {d.Id}", statusCode: 404);
             (txn.Status, txn.ExtRef, txn.DestinationAccount, txn.MsgLog, txn.UpdateOn) = (d.Status, d.ExtRef, d.DestinationAccount, d.MsgLog, DateTime.Now);
             return Results.Text($"Transaction {txn.TransactionId} updated to {txn.Status}");
         }));
@@ -254,9 +254,9 @@ public static class Server
                 ? Results.Json(new AccountNfloatSummaryDto { UserName = r.UserName }) : Results.NotFound()));
         app.MapPost("/api/Payment/MakePaymentMExpress", Read<PushRequest>((h, u, r) =>
         {
-            if (!data.Accounts.Any(a => a.AccountName == r.AccountReference)) return Results.BadRequest($"unknown account {r.AccountReference}");
+            if (!data.Accounts.Any(a => a.AccountName == r.AccountReference)) return Results.Text($"unknown account {r.AccountReference}", statusCode: 400);
             if (!decimal.TryParse(r.Amount, NumberStyles.Number, CultureInfo.InvariantCulture, out var amount) || amount <= 0)
-                return Results.BadRequest($"the amount must be a positive number, not '{r.Amount}'");
+                return Results.Text($"the amount must be a positive number, not '{r.Amount}'", statusCode: 400);
             data.PushRequests.Add(r);
             return Results.Json(Answer(true, $"Push of {amount} for {r.AccountReference} to {r.PhoneNumber} recorded"));
         }));
@@ -310,7 +310,7 @@ public static class Server
             data.Paybills.FirstOrDefault(p => p.Id.ToString() == Q(h, "Id")) is { } p ? Results.Json(p) : Results.NotFound(), admin: true));
         app.MapPut("/api/Paybill/UpdatePaybill", Read<UpdatePaybillDto>((h, u, edit) =>
         {
-            if (data.Paybills.FirstOrDefault(p => p.Id == edit.Id) is not { } paybill) return Results.NotFound($"No paybill {edit.Id}");
+            if (data.Paybills.FirstOrDefault(p => p.Id == edit.Id) is not { } paybill) return Results.Text($"No paybill {edit.Id}", statusCode: 404);
             foreach (var p in typeof(DatailedPaybillDto).GetProperties().Where(p => p.Name is not ("Id" or "PaybillNo" or "PaybillBalance")))
                 p.SetValue(paybill, p.GetValue(edit));
             return Results.Json(Answer(true, $"Paybill {paybill.PaybillNo} updated"));
@@ -321,7 +321,7 @@ public static class Server
         string[] sysAdminOnly = ["PretupsExtCode", "PretupsExtnwCode", "AccessKey", "Url"];
         app.MapPut("/api/Vendor/UpdateVendor", Read<UpdateVendorsDto>((h, u, edit) =>
         {
-            if (data.Vendors.FirstOrDefault(v => v.Id == edit.Id) is not { } vendor) return Results.NotFound($"No vendor {edit.Id}");
+            if (data.Vendors.FirstOrDefault(v => v.Id == edit.Id) is not { } vendor) return Results.Text($"No vendor {edit.Id}", statusCode: 404);
             foreach (var p in typeof(VendorDto).GetProperties().Where(p => p.Name is not ("Id" or "Name" or "Balance" or "UpdatedOn")
                          && (Has(u, "SysAdmin") || !sysAdminOnly.Contains(p.Name))))
                 p.SetValue(vendor, p.GetValue(edit));

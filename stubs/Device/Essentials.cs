@@ -62,6 +62,16 @@ public sealed class PhoneDeviceInfo : IDeviceInfo
     public DeviceType DeviceType => DeviceType.Virtual;
 }
 
+/// The platform's sizes for the named font sizes (Caption, Body, Title, ...), in Android's sp.
+public sealed class PhoneFontSizes : Microsoft.Maui.Controls.Internals.IFontNamedSizeService
+{
+    public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => size switch
+    {
+        NamedSize.Micro => 10, NamedSize.Small or NamedSize.Caption => 12, NamedSize.Large => 22,
+        NamedSize.Title => 24, NamedSize.Subtitle => 16, NamedSize.Header => 14, _ => 14,
+    };
+}
+
 public static class EssentialsPlug
 {
     const BindingFlags Internal = BindingFlags.Static | BindingFlags.NonPublic;
@@ -73,6 +83,7 @@ public static class EssentialsPlug
 
     public static void Install(UiLoop loop, IPreferences preferences, ILauncher launcher)
     {
+        DependencyService.RegisterSingleton<Microsoft.Maui.Controls.Internals.IFontNamedSizeService>(new PhoneFontSizes());
         Set(typeof(Preferences), "SetDefault", preferences);
         Set(typeof(AppInfo), "SetCurrent", new PhoneAppInfo());
         Set(typeof(Launcher), "SetDefault", launcher);
