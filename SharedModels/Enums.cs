@@ -2,7 +2,7 @@ namespace SharedModels;
 
 public enum TransStatus { Complete, Success, Failed, Reversal, Assigned }
 public enum SourceMode { Mobi }
-public enum Service { All, Airtime }
+public enum Service { All, Airtime, Utility }
 public enum Provider { Safaricom, Airtel, Telkom }
 public enum TransactionType { Deposit, Transfer }
 public enum GroupBy { Date, Paybill, Provider, Service }

@@ -168,12 +168,7 @@ public static class Server
         // ---- transactions ---------------------------------------------------------------------
         app.MapGet("/api/Transaction/MobiAppGetAllTransactionsPagedSorted", Get((h, u) =>
         {
-            IEnumerable<Txn> list = Visible(u);
-            if (Enum.TryParse<TransStatus>(Q(h, "Status"), out var status)) list = list.Where(t => t.Status == status);
-            if (Enum.TryParse<TransactionType>(Q(h, "transactionType"), out var type)) list = list.Where(t => t.TransactionType == type);
-            if (Enum.TryParse<Provider>(Q(h, "Provider"), out var provider)) list = list.Where(t => t.Provider == provider);
-            if (Enum.TryParse<Service>(Q(h, "Service"), out var service) && service != Service.All) list = list.Where(t => t.Service == service);
-            list = Filtered(h, list);
+            var list = Filtered(h, Visible(u));
             int.TryParse(Q(h, "PageSize"), out var size); int.TryParse(Q(h, "PageNumber"), out var number);
             size = size <= 0 ? 50 : size; number = Math.Max(number, 1);
             return Results.Json(list.OrderByDescending(t => t.Date).Skip((number - 1) * size).Take(size).Select(t => (DetailedTransactionDto)t).ToList());
@@ -268,12 +263,7 @@ public static class Server
         // ---- reports --------------------------------------------------------------------------
         app.MapGet("/api/Report/SalesSummary", Get((h, u) =>
         {
-            IEnumerable<Txn> list = Visible(u);
-            if (Enum.TryParse<TransStatus>(Q(h, "Status"), out var status)) list = list.Where(t => t.Status == status);
-            if (Enum.TryParse<TransactionType>(Q(h, "transactionType"), out var type)) list = list.Where(t => t.TransactionType == type);
-            if (Enum.TryParse<Provider>(Q(h, "Provider"), out var provider)) list = list.Where(t => t.Provider == provider);
-            if (Enum.TryParse<Service>(Q(h, "Service"), out var service) && service != Service.All) list = list.Where(t => t.Service == service);
-            list = Filtered(h, list);
+            var list = Filtered(h, Visible(u));
             Enum.TryParse<GroupBy>(Q(h, "GroupBy"), out var groupBy);
             decimal Rate(Txn t, bool vendor)
             {
@@ -339,13 +329,17 @@ public static class Server
         return app;
     }
 
-    /// The date, name, account, reference and paybill filters of a transaction query; a default
-    /// date means no bound.
+    /// The filters of a transaction query: status, type, provider, service (All: any), dates (a
+    /// default date means no bound), name, account, reference and paybill.
     static IEnumerable<Txn> Filtered(HttpContext h, IEnumerable<Txn> list)
     {
         static DateTime? Date(string s) => s.Length >= 16 && DateTime.TryParseExact(s[..16], "yyyy-MM-ddTHH:mm",
             CultureInfo.InvariantCulture, DateTimeStyles.None, out var d) && d != default ? d : null;
         var query = h.Request.Query;
+        if (Enum.TryParse<TransStatus>(query["Status"], out var status)) list = list.Where(t => t.Status == status);
+        if (Enum.TryParse<TransactionType>(query["transactionType"], out var type)) list = list.Where(t => t.TransactionType == type);
+        if (Enum.TryParse<Provider>(query["Provider"], out var provider)) list = list.Where(t => t.Provider == provider);
+        if (Enum.TryParse<Service>(query["Service"], out var service) && service != Service.All) list = list.Where(t => t.Service == service);
         if (Date(query["DateFrom"].ToString()) is { } from) list = list.Where(t => t.Date >= from);
         if (Date(query["DateTo"].ToString()) is { } to) list = list.Where(t => t.Date <= to.AddSeconds(59));
         if (query["Name"].ToString() is { Length: > 0 } name) list = list.Where(t => t.MName?.Contains(name, StringComparison.OrdinalIgnoreCase) == true);
