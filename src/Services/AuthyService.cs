@@ -23,8 +23,8 @@ namespace FenroRo.Services
 
         public async Task<ResponseTokenDto> Login(LoginUserDto loginDto)
         {
-            // Sign-in is the one call that sets App.url itself rather than going through
-            // App.CheckLoginStatus, since no token exists yet.
+            // Sign-in, like ForgotPassword and SignUp, sets App.url itself rather than going
+            // through App.CheckLoginStatus, since no token exists yet.
             using var client = new HttpClient();
             client.BaseAddress = App.url;
             var httpContent = new StringContent(JsonConvert.SerializeObject(loginDto), Encoding.UTF8, "application/json");

@@ -20,8 +20,8 @@ public class SmsTests : IClassFixture<AppFixture>
     static object Airtel(int id, string receipt, TimeSpan age, string account) => new
     {
         _id = id, thread_id = 2, address = "airtelmoney", person = (string)null, type = 1,
-        // The parser reads the date column as East Africa time stored without its offset.
-        date = DateTimeOffset.UtcNow.AddHours(-3).Subtract(age).ToUnixTimeMilliseconds(),
+        // The parser adds 3 hours to the date column read as UTC and compares that with local time.
+        date = new DateTimeOffset(DateTime.Now.AddHours(-3) - age, TimeSpan.Zero).ToUnixTimeMilliseconds(),
         body = $"{receipt} Successful. Airtime top-up of Ksh100 to {account}. Bonus Airtime Ksh0. Balance Ksh900.",
     };
 

@@ -4,7 +4,7 @@ namespace FenroRo.Views.Authy;
 public partial class ForgotPasswordPage : ContentPage
 {
 	/// <summary>
-	/// Injected view model supplies Email, ForCommand, GotoLoginPageCommand and IsNotBusy bindings.
+	/// Injected view model supplies Email, ForgotPasswordCommand, GotoLoginPageCommand and IsNotBusy bindings.
 	/// </summary>
 	public ForgotPasswordPage(ForgotPasswordViewmodel viewmodel)
 	{
