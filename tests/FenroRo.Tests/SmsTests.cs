@@ -21,7 +21,7 @@ public class SmsTests : IClassFixture<AppFixture>
     {
         _id = id, thread_id = 2, address = "airtelmoney", person = (string)null, type = 1,
         // The parser adds 3 hours to the date column read as UTC and compares that with local time.
-        date = new DateTimeOffset(DateTime.Now.AddHours(-3) - age, TimeSpan.Zero).ToUnixTimeMilliseconds(),
+        date = new DateTimeOffset(DateTime.SpecifyKind(DateTime.Now.AddHours(-3) - age, DateTimeKind.Unspecified), TimeSpan.Zero).ToUnixTimeMilliseconds(),
         body = $"{receipt} Successful. Airtime top-up of Ksh100 to {account}. Bonus Airtime Ksh0. Balance Ksh900.",
     };
 
