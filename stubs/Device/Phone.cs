@@ -220,7 +220,7 @@ public sealed class Phone
         switch (element)
         {
             case Label l: if (!string.IsNullOrEmpty(l.Text)) sb.AppendLine(l.Text); break;
-            case Entry e: Add("Entry", $"Entry {Count("Entry")} ({e.Placeholder}): {e.Text}"); break;
+            case Entry e: Add("Entry", $"Entry {Count("Entry")} ({e.Placeholder}): {(e.IsPassword ? new string('*', e.Text?.Length ?? 0) : e.Text)}"); break;
             case Editor e: Add("Editor", $"Editor {Count("Editor")} ({e.Placeholder}): {e.Text}"); break;
             case Picker p: Add("Picker", $"Picker ({p.Title}): {(p.SelectedIndex >= 0 && p.SelectedIndex < p.Items.Count ? p.Items[p.SelectedIndex] : "-")}"); break;
             case DatePicker d: Add("DatePicker", $"Date {Count("DatePicker")}: {d.Date:yyyy-MM-dd}"); break;
