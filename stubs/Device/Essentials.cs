@@ -43,9 +43,8 @@ public sealed class PhoneAppInfo : IAppInfo
 
 public sealed class PrintingLauncher(Action<string> print) : ILauncher
 {
-    public List<Uri> Opened { get; } = new();
     public Task<bool> CanOpenAsync(Uri uri) => Task.FromResult(true);
-    public Task<bool> OpenAsync(Uri uri) { Opened.Add(uri); print($"[launcher] opening {uri}"); return Task.FromResult(true); }
+    public Task<bool> OpenAsync(Uri uri) { print($"[launcher] opening {uri}"); return Task.FromResult(true); }
     public Task<bool> OpenAsync(OpenFileRequest request) => Task.FromResult(false);
     public Task<bool> TryOpenAsync(Uri uri) => OpenAsync(uri);
 }
