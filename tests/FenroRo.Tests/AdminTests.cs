@@ -72,6 +72,26 @@ public class AdminTests : IClassFixture<AppFixture>
     }
 
     [Fact]
+    public void Refreshed_paybill_vendor_and_user_details_show_the_servers_values_not_an_unsaved_edit()
+    {
+        var phone = app.LoggedIn("admin", "Admin#1");
+        phone.Execute("menu Paybills");
+        Assert.Contains("Name\nMain Paybill\n", phone.Execute("row 1"));
+        phone.Execute("type #1 = unsaved");
+        Assert.Contains("Entry #1 (): mainapi\n", phone.Execute("refresh"));
+
+        phone.Execute("menu Vendors");
+        phone.Execute("row 2");
+        phone.Execute("type #1 = 9999");                             // Bal. Threshold
+        Assert.Contains("Entry #1 (): 3000\n", phone.Execute("refresh"));
+
+        phone.Execute("menu Users");
+        phone.Execute("row 3");
+        phone.Execute("type #1 = new@fenroro.example");               // Email
+        Assert.Contains("Entry #1 (): jane@fenroro.example\n", phone.Execute("refresh"));
+    }
+
+    [Fact]
     public void Users_without_an_admin_role_are_not_authorised_for_vendors_users_and_paybills()
     {
         var phone = app.LoggedIn("jane", "Jane#1");

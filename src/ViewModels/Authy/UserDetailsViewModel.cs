@@ -46,8 +46,7 @@ namespace FenroRo.ViewModels.Authy
             {
                 IsBusy = true;
                 IsRefreshing = true;
-                // The returned details are not assigned to any property here.
-                await _userService.UserDetails(DetailedUserDto.Id);
+                DetailedUserDto = await _userService.UserDetails(DetailedUserDto.Id);
 
             }
             catch (Exception ex)

@@ -29,8 +29,8 @@ public partial class DetailsPaybillViewModel : BaseViewModel
 
 
     /// <summary>
-    /// Needs DetailedPaybillDto set, otherwise shows "Null state". Fetches details by PaybillNoId,
-    /// which EditPaybill copies from the DTO's Id.
+    /// Needs DetailedPaybillDto set, otherwise shows "Null state". Fetches the shown paybill by its
+    /// Id and shows what comes back.
     /// </summary>
     [RelayCommand]
     async void PaybillDetail()
@@ -43,7 +43,7 @@ public partial class DetailsPaybillViewModel : BaseViewModel
                 IsBusy = true;
                 IsRefreshing = true;
                 UpdatePaybillDto detailedUpdatePaybillDto = _mapper.Map<UpdatePaybillDto>(DetailedPaybillDto);
-                var txn = await _paybillService.PaybillDetails(PaybillNoId);
+                DetailedPaybillDto = await _paybillService.PaybillDetails(DetailedPaybillDto.Id);
 
 
             }
@@ -77,7 +77,6 @@ public partial class DetailsPaybillViewModel : BaseViewModel
             {
                 IsBusy = true;
                 IsRefreshing = true;
-                // PaybillNoId is set before the reload so PaybillDetail queries this same paybill.
                 PaybillNoId = DetailedPaybillDto.Id;
                 UpdatePaybillDto detailedUpdatePaybillDto = _mapper.Map<UpdatePaybillDto>(DetailedPaybillDto);
                 var txn = await _paybillService.EditPaybill(detailedUpdatePaybillDto);

@@ -50,9 +50,7 @@ public partial class VendorDetailsViewModel : BaseViewModel
         {
             IsBusy = true;
             IsRefreshing = true;
-            // The fetched details are assigned to a local only; VendorDto and the page are left
-            // unchanged.
-            var response = await _vendorService.VendorDetails(VendorDto.Id);
+            VendorDto = await _vendorService.VendorDetails(VendorDto.Id);
         }
         catch (Exception ex)
         {
