@@ -80,9 +80,10 @@ public class SmsTests : IClassFixture<AppFixture>
     public void P2p_users_sync_airtel_top_ups_turn_p2p_on_and_off_assign_and_complete()
     {
         var phone = app.LoggedIn("peter", "Peter#1", Inbox());
-        phone.Execute("menu Sync Sms");
-        phone.Execute("type Type here = 1");
-        var screen = phone.Execute("tap Set");
+        var screen = phone.Execute("menu Sync Sms");
+        Assert.Contains("P2p On/Off\n[on]", screen);                           // P2P controls, no paybill fields
+        Assert.DoesNotContain("Enter Paybill here", screen);
+        screen = phone.Execute("tap Set");
         Assert.Contains("1. RAP4DDD444 |", screen);
         Assert.Contains("| 0788000444 | 100", screen);
         Assert.DoesNotContain("RAP5EEE555", screen);                            // too old

@@ -57,6 +57,7 @@ public partial class SmsViewModel : BaseViewModel
         // Role flags are set here, before any command runs; the commands below read IsAdmin and
         // IsP2p.
         IsAdminRole();
+        IsP2pRole();
         _transactionService = transactionService;
     }
 
@@ -244,7 +245,7 @@ public partial class SmsViewModel : BaseViewModel
                     && DateTime.Now.Hour <= 23
                     && this.TimetoSync != 0)
         {
-            Thread.Sleep(1000 * 80);
+            await Task.Delay(1000 * 80);
             // A poll is skipped when another command holds IsBusy.
             if (IsNotBusy)
             {
@@ -265,8 +266,8 @@ public partial class SmsViewModel : BaseViewModel
     }
 
     /// <summary>
-    /// For P2P users this turns vendor mode on at the backend and sets a one-unit sync window; for
-    /// a non-P2P admin it only sets IsP2p locally.
+    /// For P2P users this turns vendor mode on at the backend, sets a one-unit sync window and starts
+    /// the auto-refresh; for a non-P2P admin it only sets IsP2p locally.
     /// </summary>
     [RelayCommand]
     async Task P2pOn()
@@ -276,6 +277,7 @@ public partial class SmsViewModel : BaseViewModel
             P2PVendorStatus = true;
             await GetVendorDetails(true);
             this.TimetoSync = 1;
+            AutoRefreshP2p();
         }
         else
         {
