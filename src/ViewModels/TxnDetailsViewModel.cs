@@ -2,6 +2,7 @@ using AutoMapper;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using FenroRo.Services;
+using System.Text.Json;
 using SharedModels;
 using System;
 using System.Security.Claims;
@@ -217,12 +218,13 @@ public partial class TxnDetailsViewModel : BaseViewModel
         if (IsBusy)
             return;
 
-        // Status and ExtRef are changed on the bound DTO before the reversal prompt, so they stay
-        // changed even if staff answer No.
-        DetailedTransactionDto.Status = TransStatus.Reversal;
-        DetailedTransactionDto.ExtRef = "";
+        // Status and ExtRef are set on a copy sent once the reversal prompt is confirmed; the bound
+        // DTO stays as it is if staff answer No.
+        var forced = JsonSerializer.Deserialize<DetailedTransactionDto>(JsonSerializer.Serialize(DetailedTransactionDto));
+        forced.Status = TransStatus.Reversal;
+        forced.ExtRef = "";
         // The call is not awaited; ForceReversal returns once the prompt is shown.
-        GoToTransactionReversal(DetailedTransactionDto);
+        GoToTransactionReversal(forced);
 
 
     }

@@ -48,6 +48,7 @@ public class TransactionTests : IClassFixture<AppFixture>
         phone.Execute("pick SearchBy = AccountNo");
         phone.Execute("type Type here = 0733333333");
         phone.Execute("pick Status = Reversal");
+        phone.Execute("time #1 = 09:00");
         screen = phone.Execute("tap Search");
         Assert.Equal(1, Rows(screen));
         Assert.Contains("QAB1000006 |", screen);
@@ -56,6 +57,7 @@ public class TransactionTests : IClassFixture<AppFixture>
         Assert.Contains("Picker (Status): -", screen);
         Assert.Contains("Picker (SearchBy): -", screen);
         Assert.Contains("Date #1: " + DateTime.Today.AddDays(-30).ToString("yyyy-MM-dd"), screen);
+        Assert.Contains("Time #1: 00:00", screen);
         Assert.Contains("Time #2: 23:59", screen);
         Assert.Contains("Entry #1 (Type here): \n", screen + "\n");
     }
@@ -147,6 +149,8 @@ public class TransactionTests : IClassFixture<AppFixture>
         Assert.Contains("Are you sure you want to reverse the QAB1000005 ALI HASSAN 0777777777 1000?", phone.Execute($"row2 {n}"));
         phone.Execute("no");
         Assert.Equal(TransStatus.Complete, Seeded("QAB1000005").Status);
+        Assert.Contains("Status\nComplete", phone.Execute($"row {n}"));          // the row is left as it was
+        phone.Execute("back");
         phone.Execute($"row2 {n}");
         Assert.Contains("ALERT \"Response\": Transaction QAB1000005 reversed", phone.Execute("yes"));
         Assert.Equal(TransStatus.Reversal, Seeded("QAB1000005").Status);
