@@ -71,6 +71,21 @@ namespace SharedModels.ReportModel
     public class AccountNfloatSummaryDto
     {
         public string UserName { get; set; }
+        public List<LoanItemDto> MissingOpeningDateLoanItems { get; set; } = new();
+        public List<LoanItemDto> CurrentAllDueLoanItems { get; set; } = new();
+    }
+
+    public class LoanItemDto
+    {
+        public DebitorDto Debitor { get; set; }
+        /// The loan's opening date; none when it is missing.
+        public DateTime? StartDate { get; set; }
+    }
+
+    public class DebitorDto
+    {
+        public string Name { get; set; }
+        public string Telephone { get; set; }
     }
 }
 

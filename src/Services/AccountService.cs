@@ -9,8 +9,8 @@ namespace FenroRo.Services
     public class AccountService : IAccountService
     {
         /// <summary>
-        /// One instance is shared by every call on this service, so AddFloat and EditAccount can
-        /// return an object left over from an earlier call.
+        /// One instance is shared by every call on this service, so EditAccount can return an object
+        /// left over from an earlier call; a failed AddFloat answers with a new one.
         /// </summary>
         ResponseManager responseManager = new ResponseManager();
 
@@ -84,7 +84,7 @@ namespace FenroRo.Services
 					responseManager.Message = "Push request sent successfully, kindly check your phone for a pop up message";
 				}
 				else
-					responseManager.Message = "Push request Failed, " + apiCallResponse;
+					responseManager = new ResponseManager { IsSuccess = false, Message = "Push request Failed, " + apiCallResponse };
 
                 return responseManager;
 			}

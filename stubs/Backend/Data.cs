@@ -2,6 +2,7 @@
 using System.Text.Json;
 using SharedModels;
 using SharedModels.Announcements;
+using SharedModels.ReportModel;
 using SharedModels.Vendor;
 
 namespace FenroRo.Backend;
@@ -35,6 +36,15 @@ public class Txn : DetailedTransactionDto
     public double? DaysAgo { get; set; }
 }
 
+/// A float loan given from an account to a debtor.
+public class Loan : LoanItemDto
+{
+    public string Account { get; set; }
+    public decimal Outstanding { get; set; }
+    /// Seed only: opened this many days before today; none when the opening date is missing.
+    public int? DaysAgo { get; set; }
+}
+
 public class Data
 {
     public string JwtKey { get; set; }
@@ -47,6 +57,7 @@ public class Data
     public List<Vendor> Vendors { get; set; } = new();
     public List<AnnouncementDto> Announcements { get; set; } = new();
     public List<Txn> Transactions { get; set; } = new();
+    public List<Loan> Loans { get; set; } = new();
 
     // What the server records instead of sending: M-Pesa pushes and password-reset e-mails.
     public List<SharedModels.Mpesa.MpesaExpress.PushRequest> PushRequests { get; } = new();
@@ -57,6 +68,8 @@ public class Data
         var data = JsonSerializer.Deserialize<Data>(File.ReadAllText(file), new JsonSerializerOptions(JsonSerializerDefaults.Web))!;
         foreach (var t in data.Transactions.Where(t => t.DaysAgo != null))
             t.Date = t.IntOn = t.UpdateOn = DateTime.Today.AddDays(-t.DaysAgo!.Value).Add(t.Date.TimeOfDay);
+        foreach (var l in data.Loans)
+            l.StartDate = l.DaysAgo == null ? null : DateTime.Today.AddDays(-l.DaysAgo.Value);
         return data;
     }
 }

@@ -246,7 +246,7 @@ public static class Server
             Results.Json(data.Accounts.Where(a => IsAdmin(u) || a.UserId == u.Id).Select(a => (DetailedAccountDto)a).ToList())));
         app.MapPost("/api/Account/AccountNfloatSummary", Read<AccountNfloatDto>((h, u, r) =>
             data.Accounts.Any(a => a.AccountName == r.UserName && (IsAdmin(u) || a.UserId == u.Id))
-                ? Results.Json(new AccountNfloatSummaryDto { UserName = r.UserName }) : Results.NotFound()));
+                ? Results.Json(LoanSummary(data, r)) : Results.NotFound()));
         app.MapPost("/api/Payment/MakePaymentMExpress", Read<PushRequest>((h, u, r) =>
         {
             if (!data.Accounts.Any(a => a.AccountName == r.AccountReference)) return Results.Text($"unknown account {r.AccountReference}", statusCode: 400);
@@ -347,5 +347,19 @@ public static class Server
         if (query["Ref"].ToString() is { Length: > 0 } reference) list = list.Where(t => t.TransactionId == reference);
         if (query["Paybill"].ToString() is { Length: > 0 } paybill) list = list.Where(t => t.Paybill == paybill);
         return list;
+    }
+
+    /// An account's float summary: its loans with no opening date, and its debtors with an amount
+    /// outstanding on loans opened on or before the end date (all of them when none is sent).
+    static AccountNfloatSummaryDto LoanSummary(Data data, AccountNfloatDto r)
+    {
+        var loans = data.Loans.Where(l => l.Account == r.UserName).ToList();
+        DateTime? end = DateTime.TryParse(r.EndDate, CultureInfo.InvariantCulture, DateTimeStyles.None, out var e) ? e : null;
+        return new AccountNfloatSummaryDto
+        {
+            UserName = r.UserName,
+            MissingOpeningDateLoanItems = loans.Where(l => l.StartDate == null).ToList<LoanItemDto>(),
+            CurrentAllDueLoanItems = loans.Where(l => l.Outstanding > 0 && (end == null || l.StartDate <= end)).ToList<LoanItemDto>(),
+        };
     }
 }

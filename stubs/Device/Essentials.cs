@@ -7,7 +7,7 @@ namespace FenroRo.Device;
 
 public sealed class FilePreferences(string? file) : IPreferences
 {
-    readonly Dictionary<string, string> _values = file != null && File.Exists(file)
+    readonly Dictionary<string, string> _values = file != null && File.Exists(file) && new FileInfo(file).Length > 0
         ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(file)) ?? new()
         : new();
 

@@ -159,8 +159,8 @@ public sealed class Phone
                 if (Descendants(shell.CurrentPage).OfType<RefreshView>().FirstOrDefault() is not RefreshView refresh) return "nothing to refresh here";
                 refresh.IsRefreshing = true; return null;
             case "menu":
+                if (((IFlyoutView)shell).FlyoutBehavior == FlyoutBehavior.Disabled) return "the flyout is not available on this page";
                 if (target.Length == 0) return Flyout(shell);
-                if (Shell.GetFlyoutBehavior(shell.CurrentPage) == FlyoutBehavior.Disabled) return "the flyout is not available on this page";
                 var content = shell.Items.SelectMany(i => i.Items).SelectMany(s => s.Items)
                     .FirstOrDefault(c => Shell.GetFlyoutItemIsVisible(c) && string.Equals(c.Title, target, StringComparison.OrdinalIgnoreCase));
                 if (content == null) return $"no flyout item '{target}'";
@@ -214,13 +214,13 @@ public sealed class Phone
     void Walk(Element element, StringBuilder sb)
     {
         if (element is VisualElement { IsVisible: false }) return;
-        string Count(string kind) => "#" + (_controls.Count(c => c.Kind == kind) + 1);
+        string Count(params string[] kinds) => "#" + (_controls.Count(c => kinds.Contains(c.Kind)) + 1);
         void Add(string kind, string text) { sb.AppendLine(text); _controls.Add((kind, element)); }
         switch (element)
         {
             case Label l: if (!string.IsNullOrEmpty(l.Text)) sb.AppendLine(l.Text); break;
-            case Entry e: Add("Entry", $"Entry {Count("Entry")} ({e.Placeholder}): {(e.IsPassword ? new string('*', e.Text?.Length ?? 0) : e.Text)}"); break;
-            case Editor e: Add("Editor", $"Editor {Count("Editor")} ({e.Placeholder}): {e.Text}"); break;
+            case Entry e: Add("Entry", $"Entry {Count("Entry", "Editor")} ({e.Placeholder}): {(e.IsPassword ? new string('*', e.Text?.Length ?? 0) : e.Text)}"); break;
+            case Editor e: Add("Editor", $"Editor {Count("Entry", "Editor")} ({e.Placeholder}): {e.Text}"); break;
             case Picker p: Add("Picker", $"Picker ({p.Title}): {(p.SelectedIndex >= 0 && p.SelectedIndex < p.Items.Count ? p.Items[p.SelectedIndex] : "-")}"); break;
             case DatePicker d: Add("DatePicker", $"Date {Count("DatePicker")}: {d.Date:yyyy-MM-dd}"); break;
             case TimePicker t: Add("TimePicker", $"Time {Count("TimePicker")}: {t.Time:hh\\:mm}"); break;
@@ -237,6 +237,13 @@ public sealed class Phone
                     var view = Row(items, item);
                     _rowViews.Add(view);
                     sb.AppendLine($"  {_rowViews.Count}. {string.Join(" | ", Texts(view))}");
+                }
+                return;
+            case ListView list:  // its cells, as the platform's list realizes them
+                foreach (var cell in ((ITemplatedItemsView<Cell>)list).TemplatedItems.OfType<ViewCell>())
+                {
+                    _rowViews.Add(cell.View);
+                    sb.AppendLine($"  {_rowViews.Count}. {string.Join(" | ", Texts(cell.View))}");
                 }
                 return;
         }

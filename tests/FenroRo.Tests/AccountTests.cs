@@ -16,24 +16,26 @@ public class AccountTests : IClassFixture<AppFixture>
     }
 
     [Fact]
-    public void Add_float_records_the_push_and_returns_to_accounts_and_an_unknown_account_is_refused()
+    public void Add_float_records_the_push_and_returns_to_accounts_and_a_refused_push_after_it_stays_open()
     {
         var phone = app.LoggedIn("jane", "Jane#1");
         phone.Execute("menu Accounts");
-        phone.Execute("tap Add Float");
-        phone.Execute("type Account = ACC-NONE");
-        phone.Execute("type Mpesa Number = 254700000003");
-        phone.Execute("type Amount = 500");
-        phone.Execute("tap Submit");
-        Assert.Contains("ALERT \"Response\": Push request Failed, unknown account ACC-NONE", phone.Execute("yes"));
-        Assert.Contains("== AddFloatPage", phone.Execute("ok"));
-
-        phone.Execute("type Account = ACC-JANE");
-        Assert.Contains("ALERT \"Alert\": Click Yes to proceed or No to cancel", phone.Execute("tap Submit"));
-        Assert.Contains("ALERT \"Response\": Push request sent successfully", phone.Execute("yes"));
+        string Push(string account)
+        {
+            phone.Execute("tap Add Float");
+            phone.Execute($"type Account = {account}");
+            phone.Execute("type Mpesa Number = 254700000003");
+            phone.Execute("type Amount = 500");
+            Assert.Contains("ALERT \"Alert\": Click Yes to proceed or No to cancel", phone.Execute("tap Submit"));
+            return phone.Execute("yes");
+        }
+        Assert.Contains("ALERT \"Response\": Push request sent successfully", Push("ACC-JANE"));
         Assert.Contains("== AccountsPage", phone.Execute("ok"));
         var push = Assert.Single(app.Data.PushRequests, p => p.AccountReference == "ACC-JANE");
         Assert.Equal(("500", "254700000003"), (push.Amount, push.PhoneNumber));
+
+        Assert.Contains("ALERT \"Response\": Push request Failed, unknown account ACC-NONE", Push("ACC-NONE"));
+        Assert.Contains("== AddFloatPage", phone.Execute("ok"));
     }
 
     [Fact]
@@ -77,7 +79,7 @@ public class AccountTests : IClassFixture<AppFixture>
     }
 
     [Fact]
-    public void An_account_opens_its_details_page_and_a_swipe_its_float_summary()
+    public void An_account_opens_its_details_page_and_a_swipe_its_float_summary_of_debtors_by_date()
     {
         var phone = app.LoggedIn("jane", "Jane#1");
         phone.Execute("menu Accounts");
@@ -85,8 +87,16 @@ public class AccountTests : IClassFixture<AppFixture>
         Assert.Contains("== AccountDetailsPage", screen);
         Assert.Contains("Under development", screen);
         phone.Execute("back");
-        screen = phone.Execute("swipe 2");
+        screen = phone.Execute("swipe 1");
         Assert.Contains("== AccountNfloatSummaryPage", screen);
-        Assert.DoesNotContain("ALERT", screen);
+        Assert.Contains("Missing Opening Date\nPhone number\n  1. LUCY AKINYI | 0722000003\nDebtors", screen);
+        Assert.Contains("GRACE WANJIKU | 0722000001 | Positions from " + DateTime.Today.AddDays(-20).ToString("dd.MMM.yy"), screen);
+        Assert.Contains("TOM OTIENO", screen);                        // opened 2 days ago
+        Assert.DoesNotContain("SAM KIPTOO", screen);                  // nothing outstanding
+
+        phone.Execute("date #2 = " + DateTime.Today.AddDays(-10).ToString("yyyy-MM-dd"));
+        screen = phone.Execute("tap Search");
+        Assert.Contains("GRACE WANJIKU", screen);
+        Assert.DoesNotContain("TOM OTIENO", screen);
     }
 }

@@ -30,7 +30,15 @@ namespace FenroRo.ViewModels.Account
         TimeSpan _SelectedTimeTo;
 
         [ObservableProperty]
+        [NotifyPropertyChangedFor(nameof(MissingOpeningDateLoanItems), nameof(CurrentAllDueLoanItems), nameof(HasLoanItems))]
         AccountNfloatSummaryDto accountNfloatSummaryDto;
+
+        [ObservableProperty]
+        LoanItemDto _SelectedLoanItem;
+
+        public List<LoanItemDto> MissingOpeningDateLoanItems => AccountNfloatSummaryDto?.MissingOpeningDateLoanItems ?? new();
+        public List<LoanItemDto> CurrentAllDueLoanItems => AccountNfloatSummaryDto?.CurrentAllDueLoanItems ?? new();
+        public bool HasLoanItems => MissingOpeningDateLoanItems.Count > 0 || CurrentAllDueLoanItems.Count > 0;
 
         public AccountNfloatSummaryViewModel(IAccountService accountService)
         {
