@@ -216,6 +216,7 @@ public sealed class Phone
         if (element is VisualElement { IsVisible: false }) return;
         string Count(params string[] kinds) => "#" + (_controls.Count(c => kinds.Contains(c.Kind)) + 1);
         void Add(string kind, string text) { sb.AppendLine(text); _controls.Add((kind, element)); }
+        void AddRow(View view) { _rowViews.Add(view); sb.AppendLine($"  {_rowViews.Count}. {string.Join(" | ", Texts(view))}"); }
         switch (element)
         {
             case Label l: if (!string.IsNullOrEmpty(l.Text)) sb.AppendLine(l.Text); break;
@@ -232,19 +233,10 @@ public sealed class Phone
                     if (header.Parent != items) items.AddLogicalChild(header);  // as the platform's list does
                     Walk(header, sb);
                 }
-                foreach (var item in Items(items))
-                {
-                    var view = Row(items, item);
-                    _rowViews.Add(view);
-                    sb.AppendLine($"  {_rowViews.Count}. {string.Join(" | ", Texts(view))}");
-                }
+                foreach (var item in Items(items)) AddRow(Row(items, item));
                 return;
             case ListView list:  // its cells, as the platform's list realizes them
-                foreach (var cell in ((ITemplatedItemsView<Cell>)list).TemplatedItems.OfType<ViewCell>())
-                {
-                    _rowViews.Add(cell.View);
-                    sb.AppendLine($"  {_rowViews.Count}. {string.Join(" | ", Texts(cell.View))}");
-                }
+                foreach (var cell in ((ITemplatedItemsView<Cell>)list).TemplatedItems.OfType<ViewCell>()) AddRow(cell.View);
                 return;
         }
         if (element is IVisualTreeElement tree)
