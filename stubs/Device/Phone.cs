@@ -161,8 +161,7 @@ public sealed class Phone
             case "menu":
                 if (((IFlyoutView)shell).FlyoutBehavior == FlyoutBehavior.Disabled) return "the flyout is not available on this page";
                 if (target.Length == 0) return Flyout(shell);
-                var content = shell.Items.SelectMany(i => i.Items).SelectMany(s => s.Items)
-                    .FirstOrDefault(c => Shell.GetFlyoutItemIsVisible(c) && string.Equals(c.Title, target, StringComparison.OrdinalIgnoreCase));
+                var content = FlyoutContents(shell).FirstOrDefault(c => string.Equals(c.Title, target, StringComparison.OrdinalIgnoreCase));
                 if (content == null) return $"no flyout item '{target}'";
                 await shell.GoToAsync("//" + content.Route); return null;
             case "back":
@@ -185,12 +184,15 @@ public sealed class Phone
         return candidates.FirstOrDefault(e => e is InputView i && i.Placeholder == target);
     }
 
+    /// The pages the flyout lists: every ShellContent not hidden from it.
+    static IEnumerable<ShellContent> FlyoutContents(Shell shell) =>
+        shell.Items.SelectMany(i => i.Items).SelectMany(s => s.Items).Where(Shell.GetFlyoutItemIsVisible);
+
     string Flyout(Shell shell)
     {
         var sb = new StringBuilder("-- flyout\n");
         if (shell.FlyoutHeader is View header) sb.Append(string.Join(" | ", Texts(header))).AppendLine();
-        foreach (var content in shell.Items.SelectMany(i => i.Items).SelectMany(s => s.Items).Where(Shell.GetFlyoutItemIsVisible))
-            sb.AppendLine("  " + content.Title);
+        foreach (var content in FlyoutContents(shell)) sb.AppendLine("  " + content.Title);
         if (shell.FlyoutFooter is View footer) sb.Append(string.Join(" | ", Texts(footer))).AppendLine();
         return sb.ToString().TrimEnd();
     }
