@@ -9,8 +9,8 @@ namespace FenroRo.Services
     public class AccountService : IAccountService
     {
         /// <summary>
-        /// One instance is shared by every call on this service, so EditAccount can return an object
-        /// left over from an earlier call; a failed AddFloat answers with a new one.
+        /// One instance is shared by every call on this service; a failed AddFloat or EditAccount
+        /// answers with a new one, so no earlier call's success carries over.
         /// </summary>
         ResponseManager responseManager = new ResponseManager();
 
@@ -110,7 +110,7 @@ namespace FenroRo.Services
 					responseManager = JsonConvert.DeserializeObject<ResponseManager>(apiCallResponse);
 				}
 				else
-					responseManager.Message = "Account update Failed, " + apiCallResponse;
+					responseManager = new ResponseManager { IsSuccess = false, Message = "Account update Failed, " + apiCallResponse };
 				return responseManager;
 			}
 		}

@@ -14,8 +14,8 @@ namespace FenroRo.Services
 {
     /// <summary>
     /// Wraps the customer report and SMS endpoints. Every call first runs App.CheckLoginStatus on a
-    /// fresh HttpClient. SendSms and SendBulkSmses reuse the responseManager field, so an earlier
-    /// message can remain in it.
+    /// fresh HttpClient. SendSms and SendBulkSmses keep the server's reply in the responseManager
+    /// field; a refused or failed send answers with a new one.
     /// </summary>
     public class CustomerService : ICustomerService
     {
@@ -220,7 +220,7 @@ namespace FenroRo.Services
             // strings.
             if (Number == null || Message == null)
             {
-                responseManager.Message = "no phone number found or message is null";
+                responseManager = new ResponseManager { IsSuccess = false, Message = "no phone number found or message is null" };
                 return responseManager;
             }
 
@@ -232,8 +232,8 @@ namespace FenroRo.Services
 
             var apiResponse = response.Content.ReadAsStringAsync().Result;
 
-            // On success the whole ResponseManager is replaced by the server's reply. On failure
-            // only Message changes, so IsSuccess and any other fields keep their previous values.
+            // On success the whole ResponseManager is replaced by the server's reply; on failure by a
+            // new one, so no earlier success carries over.
             if (response.IsSuccessStatusCode)
             {
                 responseManager = JsonConvert.DeserializeObject<ResponseManager>(apiResponse);
@@ -241,7 +241,7 @@ namespace FenroRo.Services
 
             else
             {
-               responseManager.Message = "Failed " + apiResponse;
+               responseManager = new ResponseManager { IsSuccess = false, Message = "Failed " + apiResponse };
             }
            
             return responseManager;
@@ -255,7 +255,7 @@ namespace FenroRo.Services
             // list is still sent, and the server chooses the recipients.
             if (customers == null && Service ==  Service.All )
             {
-                responseManager.Message = "no phone number found";
+                responseManager = new ResponseManager { IsSuccess = false, Message = "no phone number found" };
                 return responseManager;
             }
 
@@ -274,7 +274,7 @@ namespace FenroRo.Services
 
             else
             {
-                responseManager.Message = "Failed, " + apiResponse;
+                responseManager = new ResponseManager { IsSuccess = false, Message = "Failed, " + apiResponse };
             }
             return responseManager;
         }

@@ -10,12 +10,11 @@ namespace FenroRo.Services
 {
     /// <summary>
     /// Wraps the paybill management and payment endpoints. The injected configuration and logger
-    /// are not stored. The paybill and responseManager fields persist between calls on the same
-    /// instance.
+    /// are not stored. The responseManager field persists between calls on the same instance; a
+    /// failed call answers with a new one.
     /// </summary>
     public class PaybillService : IPaybillService
     {
-        DatailedPaybillDto paybill = new DatailedPaybillDto();
         ResponseManager responseManager = new ResponseManager();
 
         public PaybillService(IConfiguration configuration, ILogger<PaybillService> logger)
@@ -41,11 +40,11 @@ namespace FenroRo.Services
         }
 
         /// <summary>
-        /// On failure this returns the paybill field unchanged, which may hold the result of an
-        /// earlier lookup instead of being empty.
+        /// On failure this returns an empty paybill, never one fetched by an earlier lookup.
         /// </summary>
         public async Task<DatailedPaybillDto> PaybillDetails(int Id)
         {
+            DatailedPaybillDto paybill = new DatailedPaybillDto();
             using var client = new HttpClient();
             await App.CheckLoginStatus(client);
 
@@ -73,9 +72,7 @@ namespace FenroRo.Services
             }
             else
             {
-                // Only Message is set here. IsSuccess and other fields keep whatever an earlier
-                // call left in them.
-                responseManager.Message = "paybill update Failed, " + apiResonse;
+                responseManager = new ResponseManager { IsSuccess = false, Message = "paybill update Failed, " + apiResonse };
             }
 
             return responseManager;
@@ -97,7 +94,7 @@ namespace FenroRo.Services
             }
             else
             {
-                responseManager.Message = apiResonse;
+                responseManager = new ResponseManager { IsSuccess = false, Message = apiResonse };
             }
             return responseManager;
         }
@@ -116,7 +113,7 @@ namespace FenroRo.Services
             }
             else
             {
-                responseManager.Message = apiResonse;
+                responseManager = new ResponseManager { IsSuccess = false, Message = apiResonse };
             }
             return responseManager;
         }
@@ -136,7 +133,7 @@ namespace FenroRo.Services
             }
             else
             {
-                responseManager.Message = apiResonse;
+                responseManager = new ResponseManager { IsSuccess = false, Message = apiResonse };
             }
             return responseManager;
         }
@@ -155,7 +152,7 @@ namespace FenroRo.Services
             }
             else
             {
-                responseManager.Message = apiResonse;
+                responseManager = new ResponseManager { IsSuccess = false, Message = apiResonse };
             }
             return responseManager;
         }

@@ -1,6 +1,8 @@
 using Newtonsoft.Json;
 using SharedModels;
 using SharedModels.ReportModel;
+using System.Globalization;
+using System.Net;
 using System.Net.Http.Json;
 
 namespace FenroRo.Services
@@ -21,7 +23,7 @@ namespace FenroRo.Services
             using var client = new HttpClient();
             await App.CheckLoginStatus(client);
             var reportList = new List<ReportDto>();
-            using HttpResponseMessage response = await client.GetAsync($"/api/Report/SalesSummary?PageNumber=1&PageSize={requestParams.PageSize}&Status={requestParams.Status}&transactionType={requestParams.TransactionType}&Provider={requestParams.Provider}&Service={requestParams.Service}&DateFrom={requestParams.DateFrom.ToString("yyyy-MM-ddTHH:mm")}-09&DateTo={requestParams.DateTo.ToString("yyyy-MM-ddTHH:mm")}&Name={requestParams.Name}&AccountNo={requestParams.AccountNo}&Ref={requestParams.Ref}&Paybill={requestParams.Paybill}&GroupBy={requestParams.GroupBy}");
+            using HttpResponseMessage response = await client.GetAsync($"/api/Report/SalesSummary?PageNumber=1&PageSize={requestParams.PageSize}&Status={requestParams.Status}&transactionType={requestParams.TransactionType}&Provider={requestParams.Provider}&Service={requestParams.Service}&DateFrom={requestParams.DateFrom.ToString("yyyy-MM-ddTHH:mm")}&DateTo={requestParams.DateTo.ToString("yyyy-MM-ddTHH:mm")}&Name={WebUtility.UrlEncode(requestParams.Name)}&AccountNo={WebUtility.UrlEncode(requestParams.AccountNo)}&Ref={WebUtility.UrlEncode(requestParams.Ref)}&Paybill={WebUtility.UrlEncode(requestParams.Paybill)}&GroupBy={requestParams.GroupBy}");
             if (response.IsSuccessStatusCode)
             {
                 var summaryResponse = response.Content.ReadAsStringAsync().Result;
@@ -39,7 +41,7 @@ namespace FenroRo.Services
             using var client = new HttpClient();
             await App.CheckLoginStatus(client);
             var reportList = new List<ReportDto>();
-            using HttpResponseMessage response = await client.GetAsync($"/api/Report/SalesSummaryAdmin?PageNumber=1&PageSize={requestParams.PageSize}&Status={requestParams.Status}&transactionType={requestParams.TransactionType}&Provider={requestParams.Provider}&Service={requestParams.Service}&DateFrom={requestParams.DateFrom}-09&DateTo={requestParams.DateTo}&Name={requestParams.Name}&AccountNo={requestParams.AccountNo}&Ref={requestParams.Ref}&Paybill={requestParams.Paybill}&GroupBy={requestParams.GroupBy}");
+            using HttpResponseMessage response = await client.GetAsync($"/api/Report/SalesSummaryAdmin?PageNumber=1&PageSize={requestParams.PageSize}&Status={requestParams.Status}&transactionType={requestParams.TransactionType}&Provider={requestParams.Provider}&Service={requestParams.Service}&DateFrom={requestParams.DateFrom.ToString("yyyy-MM-ddTHH:mm", CultureInfo.InvariantCulture)}&DateTo={requestParams.DateTo.ToString("yyyy-MM-ddTHH:mm", CultureInfo.InvariantCulture)}&Name={WebUtility.UrlEncode(requestParams.Name)}&AccountNo={WebUtility.UrlEncode(requestParams.AccountNo)}&Ref={WebUtility.UrlEncode(requestParams.Ref)}&Paybill={WebUtility.UrlEncode(requestParams.Paybill)}&GroupBy={requestParams.GroupBy}");
             if (response.IsSuccessStatusCode)
             {
                 var summaryResponse = response.Content.ReadAsStringAsync().Result;

@@ -30,7 +30,7 @@ namespace FenroRo.Services
                 return permissionStatus;
             if (Permissions.ShouldShowRationale<Permissions.Sms>())
             {
-                await Shell.Current.DisplayAlert("Required", "Sms permission is required!!!! /n Kindly allow the app the access messages.", "OK");
+                await Shell.Current.DisplayAlert("Required", "Sms permission is required!!!! \n Kindly allow the app the access messages.", "OK");
             }
 
             permissionStatus = await Permissions.RequestAsync<Permissions.Sms>();
@@ -47,7 +47,7 @@ namespace FenroRo.Services
                 string[] reqCols = new string[] { "_id", "thread_id", "address", "person", "date", "body", "type" };
 
                 Android.Net.Uri uri = Android.Net.Uri.Parse(smsPath);
-                ICursor cursor = Platform.CurrentActivity.ContentResolver.Query(uri, reqCols, null, null, null);
+                using ICursor cursor = Platform.CurrentActivity.ContentResolver.Query(uri, reqCols, null, null, null);
 
                 if (cursor.MoveToFirst())            // must check the result to prevent exception
                 {
@@ -92,7 +92,7 @@ namespace FenroRo.Services
                 string[] reqCols = new string[] { "_id", "thread_id", "address", "person", "date", "body", "type" };
 
                 Android.Net.Uri uri = Android.Net.Uri.Parse(smsPath);
-                ICursor cursor = Platform.CurrentActivity.ContentResolver.Query(uri, reqCols, null, null, null);
+                using ICursor cursor = Platform.CurrentActivity.ContentResolver.Query(uri, reqCols, null, null, null);
 
                 if (cursor.MoveToFirst())            // must check the result to prevent exception
                 {
@@ -178,7 +178,7 @@ namespace FenroRo.Services
                 string[] reqCols = new string[] { "_id", "thread_id", "address", "person", "date", "body", "type" };
 
                 Android.Net.Uri uri = Android.Net.Uri.Parse(smsPath);
-                ICursor cursor = Platform.CurrentActivity.ContentResolver.Query(uri, reqCols, null, null, null);
+                using ICursor cursor = Platform.CurrentActivity.ContentResolver.Query(uri, reqCols, null, null, null);
 
                 if (cursor.MoveToFirst())            // must check the result to prevent exception
                 {
@@ -247,6 +247,8 @@ namespace FenroRo.Services
         private async void SendSms(string item)
         {
             item = Regex.Replace(item, @"\t|\n|\r", "");
+            // Only a body with the "2u" text, then an "@" and a "%" after it, holds a message to forward.
+            if (!Regex.IsMatch(item, "2u.*@.*%")) return;
             var start = item.Substring(item.IndexOf("2u"));
             string msgTrimEnd = start.Substring(0, start.IndexOf("@") - 1);
             string datetrim = item.Substring(item.IndexOf("@") + 1);
@@ -274,6 +276,7 @@ namespace FenroRo.Services
             var jsonString = JsonConvert.SerializeObject(transactionRequestDtos);
             var body = new StringContent(jsonString, Encoding.UTF8, "application/json");
             using HttpResponseMessage response = await client.PostAsync($"/api/Transaction/TransactionsSync", body);
+            response.EnsureSuccessStatusCode();
             return JsonConvert.DeserializeObject<List<DetailedTransactionDto>>(response.Content.ReadAsStringAsync().Result);
         }
         private async Task<List<DetailedTransactionDto>> P2pTransactionsSync(List<TransactionRequestDto> transactionRequestDtos)
@@ -284,6 +287,7 @@ namespace FenroRo.Services
             var jsonString = JsonConvert.SerializeObject(transactionRequestDtos);
             var body = new StringContent(jsonString, Encoding.UTF8, "application/json");
             using HttpResponseMessage response = await client.PostAsync($"/api/Transaction/P2pTransactionsSync", body);
+            response.EnsureSuccessStatusCode();
             return JsonConvert.DeserializeObject<List<DetailedTransactionDto>>(response.Content.ReadAsStringAsync().Result);
         }
 
@@ -292,6 +296,7 @@ namespace FenroRo.Services
             using var client = new HttpClient();
             await App.CheckLoginStatus(client);
             using HttpResponseMessage response = await client.GetAsync($"/api/Transaction/CompleteP2PSync?mref="+ mref);
+            response.EnsureSuccessStatusCode();
 
             var serviceResponse = JsonConvert.DeserializeObject<ResponseManager>(response.Content.ReadAsStringAsync().Result);
 

@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using SharedModels;
+using System.Net;
 using System.Net.Http.Json;
 using System.Security.Claims;
 using System.Text;
@@ -14,8 +15,8 @@ namespace FenroRo.Services
     public class TransactionService : ITransactionService
     {
         /// <summary>
-        /// Shared across calls, so AddFloat and TransactionReversal can return an instance that an
-        /// earlier call also returned or changed.
+        /// Shared across calls; a failed AddFloat or TransactionReversal answers with a new one, so no
+        /// earlier call's success carries over.
         /// </summary>
         ResponseManager responseManager = new ResponseManager();
         public TransactionService() { }
@@ -34,9 +35,7 @@ namespace FenroRo.Services
             await App.CheckLoginStatus(client);
 
             var transactionlist = new List<DetailedTransactionDto>();
-            // The name and number are appended without URL encoding, so a value containing '&' or
-            // '#' changes the query.
-            using var httpResponse = await client.GetAsync($"/api/Transaction/search?MName=" + searchParam.MName + "&MNumber=" + searchParam.MNumber);
+            using var httpResponse = await client.GetAsync($"/api/Transaction/search?MName=" + WebUtility.UrlEncode(searchParam.MName) + "&MNumber=" + WebUtility.UrlEncode(searchParam.MNumber));
             if (httpResponse.IsSuccessStatusCode)
             {
                 string data = httpResponse.Content.ReadAsStringAsync().Result;
@@ -56,7 +55,7 @@ namespace FenroRo.Services
             using var client = new HttpClient();
             await App.CheckLoginStatus(client);
             // The id is appended directly after '?' with no parameter name.
-            HttpResponseMessage httpResponse = await client.GetAsync($"/api/Transaction/?" + id);
+            using HttpResponseMessage httpResponse = await client.GetAsync($"/api/Transaction/?" + id);
             string data = httpResponse.Content.ReadAsStringAsync().Result;
 
             if (httpResponse.IsSuccessStatusCode)
@@ -76,7 +75,7 @@ namespace FenroRo.Services
             using var client = new HttpClient();
             await App.CheckLoginStatus(client);
             var stringContent = new StringContent(JsonConvert.SerializeObject(transaction), Encoding.UTF8, "application/json");
-            HttpResponseMessage httpResponse = await client.PostAsync($"/api/Transaction/deposit", stringContent);
+            using HttpResponseMessage httpResponse = await client.PostAsync($"/api/Transaction/deposit", stringContent);
             string data = httpResponse.Content.ReadAsStringAsync().Result;
 
             if (httpResponse.IsSuccessStatusCode)
@@ -94,7 +93,7 @@ namespace FenroRo.Services
             await App.CheckLoginStatus(client);
             var stringContent = new StringContent(JsonConvert.SerializeObject(transaction), Encoding.UTF8, "application/json");
 
-            HttpResponseMessage httpResponse = await client.PostAsync($"/api/Transaction/Transfer", stringContent);
+            using HttpResponseMessage httpResponse = await client.PostAsync($"/api/Transaction/Transfer", stringContent);
             string data = httpResponse.Content.ReadAsStringAsync().Result;
 
             if (httpResponse.IsSuccessStatusCode)
@@ -110,7 +109,7 @@ namespace FenroRo.Services
 
             var stringContent = new StringContent(JsonConvert.SerializeObject(transaction), Encoding.UTF8, "application/json");
 
-            HttpResponseMessage httpResponse = await client.PostAsync($"/api/Transaction/Retry", stringContent);
+            using HttpResponseMessage httpResponse = await client.PostAsync($"/api/Transaction/Retry", stringContent);
             string data = httpResponse.Content.ReadAsStringAsync().Result;
 
 
@@ -164,10 +163,10 @@ namespace FenroRo.Services
                 $"&Service={requestParams.Service}" +
                 $"&DateFrom={requestParams.DateFrom.ToString("yyyy-MM-ddTHH:mm")}" +
                 $"&DateTo={requestParams.DateTo.ToString("yyyy-MM-ddTHH:mm")}" +
-                $"&Name={requestParams.Name}" +
-                $"&AccountNo={requestParams.AccountNo}" +
-                $"&Ref={requestParams.Ref}" +
-                $"&Paybill={requestParams.Paybill}");
+                $"&Name={WebUtility.UrlEncode(requestParams.Name)}" +
+                $"&AccountNo={WebUtility.UrlEncode(requestParams.AccountNo)}" +
+                $"&Ref={WebUtility.UrlEncode(requestParams.Ref)}" +
+                $"&Paybill={WebUtility.UrlEncode(requestParams.Paybill)}");
             string data = httpResponse.Content.ReadAsStringAsync().Result;
             // The status code is not checked; an error body that is not a transaction list makes
             // the deserializer throw.
@@ -194,7 +193,7 @@ namespace FenroRo.Services
             await App.CheckLoginStatus(client);
 
             List<DetailedTransactionDto> transactionlist = new();
-            using var httpResponse = await client.GetAsync($"/api/Transaction/Search?MName=" + searchParam.MName + "&MNumber=" + searchParam.MNumber);
+            using var httpResponse = await client.GetAsync($"/api/Transaction/Search?MName=" + WebUtility.UrlEncode(searchParam.MName) + "&MNumber=" + WebUtility.UrlEncode(searchParam.MNumber));
             if (httpResponse.IsSuccessStatusCode)
             {
                 string data = httpResponse.Content.ReadAsStringAsync().Result;
@@ -215,16 +214,16 @@ namespace FenroRo.Services
             var stringContent = new StringContent(JsonConvert.SerializeObject(transaction), Encoding.UTF8, "application/json");
             using HttpResponseMessage httpResponse = await client.PostAsync($"/api/Payment/MakePaymentMExpress", stringContent);
             string data = httpResponse.Content.ReadAsStringAsync().Result;
-            // The body is parsed before the status check, so an error body that is not a
-            // ResponseManager can throw here or leave null, and line 185 then fails.
+            // The body is parsed before the status check, so an error body that is not JSON throws
+            // here.
             responseManager = JsonConvert.DeserializeObject<ResponseManager>(data);
             if (httpResponse.IsSuccessStatusCode)
             {
                 responseManager = JsonConvert.DeserializeObject<ResponseManager>(data);
                 return responseManager;
             }
-            // On failure the raw response body replaces whatever Message was parsed.
-            responseManager.Message = data;
+            // On failure a new answer carries the raw response body as its Message.
+            responseManager = new ResponseManager { IsSuccess = false, Message = data };
             return responseManager;
         }
 
@@ -244,9 +243,9 @@ namespace FenroRo.Services
             }
             else
             {
-                // On failure Message holds the HttpResponseMessage description, not the response
-                // body.
-                responseManager.Message = $"{httpResponse}";
+                // On failure a new answer's Message holds the HttpResponseMessage description, not the
+                // response body.
+                responseManager = new ResponseManager { IsSuccess = false, Message = $"{httpResponse}" };
             }
             return responseManager;
         }

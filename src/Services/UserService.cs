@@ -12,11 +12,6 @@ namespace FenroRo.Services
     public class UserService : IUserService
     {
         readonly ILogger<UserService> _logger;
-        /// <summary>
-        /// Kept between calls, so UserDetails returns the last fetched user when the id is blank or
-        /// the request fails.
-        /// </summary>
-        DetailedUserDto user = new();
         public UserService(ILogger<UserService> logger)
         {
             _logger = logger;
@@ -51,6 +46,8 @@ namespace FenroRo.Services
 
         public async Task<DetailedUserDto> UserDetails(string Id)
         {
+            // A new, empty user each call, returned when the id is blank or the request fails.
+            DetailedUserDto user = new();
             using var client = new HttpClient();
             await App.CheckLoginStatus(client);
 

@@ -2,6 +2,7 @@ using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using SharedModels;
 using SharedModels.Vendor;
+using System.Net;
 using System.Net.Http.Json;
 using System.Text;
 
@@ -14,14 +15,10 @@ namespace FenroRo.Services
     {
         readonly ILogger<VendorService> _logger;
         /// <summary>
-        /// Kept between calls, so for a non-admin EditVendor returns the previous call's result.
+        /// Kept between calls, so for a non-admin EditVendor returns the previous call's result; a
+        /// failed edit answers with a new one.
         /// </summary>
         ResponseManager responseManager = new ResponseManager();
-        /// <summary>
-        /// Kept between calls, so VendorDetails can return a vendor loaded earlier, or an empty
-        /// one.
-        /// </summary>
-        VendorDto vendor = new VendorDto();
         public VendorService(ILogger<VendorService> logger)
         {
             _logger = logger;
@@ -72,7 +69,7 @@ namespace FenroRo.Services
                 if (httpResponse.IsSuccessStatusCode)
                     responseManager = JsonConvert.DeserializeObject<ResponseManager>(data);
                 else
-                    responseManager.Message = data ?? "";
+                    responseManager = new ResponseManager { IsSuccess = false, Message = data ?? "" };
             }
 
             // For a caller with roles but no admin role, the request is skipped and this shared
@@ -81,6 +78,9 @@ namespace FenroRo.Services
         }
         public async Task<VendorDto> VendorDetails(int Id)
         {
+            // A new, empty vendor each call, so a non-admin or a failed request never gets one loaded
+            // earlier.
+            VendorDto vendor = new VendorDto();
             if (String.IsNullOrWhiteSpace(App.TokensDetails.Roles))
                 return null;
             if (App.TokensDetails.Roles.Contains("ADMIN")
@@ -110,8 +110,7 @@ namespace FenroRo.Services
                 return false;
             using var client = new HttpClient();
             await App.CheckLoginStatus(client);
-            // The vendor name is put in the query without URL encoding.
-            using var httpResponse = await client.PutAsync($"/api/Vendor/TurnP2pOnOff?vendorUserName={vendorName}&status={status}", null);
+            using var httpResponse = await client.PutAsync($"/api/Vendor/TurnP2pOnOff?vendorUserName={WebUtility.UrlEncode(vendorName)}&status={status}", null);
             return (httpResponse.IsSuccessStatusCode
                 && JsonConvert.DeserializeObject<bool>(httpResponse.Content.ReadAsStringAsync().Result));
         }

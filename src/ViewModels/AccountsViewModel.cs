@@ -30,12 +30,12 @@ public partial class AccountsViewModel : BaseViewModel
     [RelayCommand]
     private void GetAccountsList()
     {
-        // Runs on a background task, so the command returns before the load finishes and its
-        // errors are shown by the catch below, not raised to the caller.
-        Task.Run(async () =>
+        // Runs on the UI thread; the command returns before the load finishes and its errors are
+        // shown by the catch below, not raised to the caller.
+        MainThread.BeginInvokeOnMainThread(async () =>
         {
-            // The IsBusy check runs inside the task, so two quick refreshes can both pass it
-            // before either sets the flag.
+            // The IsBusy check and set run on the UI thread, so a second refresh stops here while
+            // one is loading.
             if (IsBusy)
             {
                 return;

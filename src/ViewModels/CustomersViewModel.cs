@@ -20,9 +20,8 @@ public partial class CustomersViewModel : BaseViewModel
     [RelayCommand]
     void GetCustomersList()
     {
-        // Runs off the UI thread, so collection updates and the alert happen from a background
-        // thread.
-        Task.Run(async () =>
+        // Runs on the UI thread, so collection updates and the alert happen there.
+        MainThread.BeginInvokeOnMainThread(async () =>
         {
             // Skips the load while one is already running, so repeated refresh commands do not
             // interleave adds.

@@ -75,15 +75,14 @@ namespace FenroRo.ViewModels
         [RelayCommand]
         void GetSalesReport()
         {
-            // The whole load runs on a thread-pool thread, so ReportDtos and the bound flags are
-            // changed off the UI thread; the method returns before any data arrives and the
-            // command never sees a failure.
-            Task.Run(async () =>
+            // The whole load runs on the UI thread, so ReportDtos and the bound flags are changed
+            // there; the method returns before any data arrives and the command never sees a
+            // failure.
+            MainThread.BeginInvokeOnMainThread(async () =>
             {
                 IsAdminRole();
-                // IsBusy is read and set without a lock, so this guard only stops a second load
-                // that starts after IsBusy has been set; two near-simultaneous calls can both pass
-                // it.
+                // IsBusy is read and set on the UI thread, so a second load started while one runs
+                // stops here.
                 if (IsBusy)
                     return;
                 try

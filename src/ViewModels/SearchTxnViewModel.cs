@@ -34,9 +34,8 @@ namespace FenroRo.ViewModels
         [RelayCommand]
         void SearchTxn()
         {
-            // The search runs on a thread-pool thread, so the collection changes and the alert are
-            // not marshalled to the UI thread.
-            Task.Run(async () =>
+            // The search runs on the UI thread, where the collection changes and the alert belong.
+            MainThread.BeginInvokeOnMainThread(async () =>
             {
                 // Drops a refresh that arrives while a search is still running.
                 if (IsBusy) return;

@@ -39,9 +39,9 @@ public partial class TxnDetailsViewModel : BaseViewModel
     [RelayCommand]
     async void RetryTxn()
     {
-        // The retry path is taken only when ExtRef is blank and Status is not Failed; every other
+        // The retry path is taken only when ExtRef is blank and Status is Failed; every other
         // combination shows the message in the else branch.
-        if (string.IsNullOrWhiteSpace(DetailedTransactionDto.ExtRef) && (DetailedTransactionDto.Status != SharedModels.TransStatus.Failed ))
+        if (string.IsNullOrWhiteSpace(DetailedTransactionDto.ExtRef) && (DetailedTransactionDto.Status == SharedModels.TransStatus.Failed ))
         {
             // The busy check runs only after the state check, so a second tap while a retry is in
             // flight can still show the state message.
@@ -92,8 +92,8 @@ public partial class TxnDetailsViewModel : BaseViewModel
             return;
         try
         {
-            // Editing is refused only when ExtRef is present and Status is Failed together.
-            if (!string.IsNullOrWhiteSpace(DetailedTransactionDto.ExtRef) && (DetailedTransactionDto.Status == SharedModels.TransStatus.Failed))
+            // Editing is allowed only when ExtRef is present and Status is Failed together.
+            if (string.IsNullOrWhiteSpace(DetailedTransactionDto.ExtRef) || (DetailedTransactionDto.Status != SharedModels.TransStatus.Failed))
             {
                 await Shell.Current.DisplayAlert("Response",
                $"Transaction not in a failed state",
@@ -185,7 +185,8 @@ public partial class TxnDetailsViewModel : BaseViewModel
             // A null command parameter falls back to the bound transaction, which is how
             // ForceReversal and parameterless bindings reach this path.
             detailedTransactionDto = detailedTransactionDto ?? DetailedTransactionDto;
-            // This command never sets IsBusy to true, but its finally still clears it.
+            // IsBusy holds until the reversal ends, so a second tap is ignored meanwhile.
+            IsBusy = true;
             var answer = await Shell.Current.DisplayAlert("Alert",
                 $"Reversing a successful transaction may result in loss of funds." +
                 $" Are you sure you want to reverse the {detailedTransactionDto.TransactionId} {detailedTransactionDto.DestinationName} {detailedTransactionDto.DestinationAccount} {detailedTransactionDto.Amount}? Click Yes to proceed or No to cancel",

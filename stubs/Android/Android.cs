@@ -15,7 +15,7 @@ namespace Android.Net
 
 namespace Android.Database
 {
-    public interface ICursor
+    public interface ICursor : IDisposable
     {
         bool MoveToFirst();
         bool MoveToNext();
@@ -54,6 +54,7 @@ namespace Android.Content
             public bool MoveToNext() => ++_position < rows.Count;
             public int GetColumnIndex(string columnName) => Array.IndexOf(columns, columnName);
             public string GetString(int columnIndex) => rows[_position][columnIndex];
+            public void Dispose() => rows.Clear();
         }
     }
 }

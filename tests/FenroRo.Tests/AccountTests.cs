@@ -1,3 +1,5 @@
+using FenroRo.Backend;
+
 namespace FenroRo.Tests;
 
 public class AccountTests : IClassFixture<AppFixture>
@@ -81,6 +83,7 @@ public class AccountTests : IClassFixture<AppFixture>
     [Fact]
     public void An_account_opens_its_details_page_and_a_swipe_its_float_summary_of_debtors_by_date()
     {
+        app.Data.Loans.Add(new Loan { Account = "ACC-JANE", Debitor = new() { Name = "NEW DEBTOR", Telephone = "0722000009" }, StartDate = DateTime.Today.AddDays(1), Outstanding = 100 });
         var phone = app.LoggedIn("jane", "Jane#1");
         phone.Execute("menu Accounts");
         var screen = phone.Execute("row 1");
@@ -93,6 +96,8 @@ public class AccountTests : IClassFixture<AppFixture>
         Assert.Contains("GRACE WANJIKU | 0722000001 | Positions from " + DateTime.Today.AddDays(-20).ToString("dd.MMM.yy"), screen);
         Assert.Contains("TOM OTIENO", screen);                        // opened 2 days ago
         Assert.DoesNotContain("SAM KIPTOO", screen);                  // nothing outstanding
+        Assert.Contains("NEW DEBTOR", screen);                        // opened tomorrow: no dates sent yet
+        Assert.DoesNotContain("NEW DEBTOR", phone.Execute("tap Search")); // the default range ends today
 
         phone.Execute("date #2 = " + DateTime.Today.AddDays(-10).ToString("yyyy-MM-dd"));
         screen = phone.Execute("tap Search");

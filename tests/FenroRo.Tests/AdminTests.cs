@@ -32,6 +32,14 @@ public class AdminTests : IClassFixture<AppFixture>
         phone.Execute("type Account No. = 0711111111");
         Assert.Contains("ALERT \"Sent\": Transaction QAB1000001: Complete, 100 to 0711111111", phone.Execute("tap Submit"));
         Assert.Contains("== PaybillsPage", phone.Execute("ok"));
+
+        phone.Execute("tap Trans Status");
+        phone.Execute("type Paybill Number = 400200");
+        phone.Execute("type Trans id = QAB1000001");
+        phone.Execute("type Account No. = 0711111111");
+        App.url = AppFixture.Unreachable();
+        Assert.Contains("ALERT \"Error\": Error msg : ", phone.Execute("tap Submit"));
+        Assert.Contains("== TransStatuspage", phone.Execute("ok"));
     }
 
     [Fact]
@@ -89,6 +97,57 @@ public class AdminTests : IClassFixture<AppFixture>
         phone.Execute("row 3");
         phone.Execute("type #1 = new@fenroro.example");               // Email
         Assert.Contains("Entry #1 (): jane@fenroro.example\n", phone.Execute("refresh"));
+    }
+
+    [Fact]
+    public void A_failed_details_refresh_shows_nothing_of_the_record_shown_before()
+    {
+        var phone = app.LoggedIn("admin", "Admin#1");
+        phone.Execute("menu Paybills");
+        phone.Execute("row 1");
+        Assert.Contains("Main Paybill", phone.Execute("refresh"));
+        phone.Execute("back");
+        phone.Execute("row 2");
+        app.Data.Paybills.RemoveAll(p => p.Id == 2);                  // deleted meanwhile
+        Assert.DoesNotContain("Main Paybill", phone.Execute("refresh"));
+
+        phone.Execute("menu Vendors");
+        Assert.Contains("== VendorsDetailsPage \"Safaricom\"", phone.Execute("row 1"));
+        phone.Execute("refresh");
+        phone.Execute("back");
+        phone.Execute("row 2");
+        app.Data.Vendors.RemoveAll(v => v.Name == "Airtel");
+        Assert.DoesNotContain("Safaricom", phone.Execute("refresh"));
+
+        phone.Execute("menu Users");
+        phone.Execute("row 1");
+        phone.Execute("refresh");
+        phone.Execute("back");
+        phone.Execute("row 3");
+        app.Data.Users.RemoveAll(u => u.UserName == "jane");
+        Assert.DoesNotContain("== UserDetailsPage \"admin\"", phone.Execute("refresh"));
+    }
+
+    [Fact]
+    public void Lists_are_filled_on_the_ui_thread()
+    {
+        var phone = app.LoggedIn("admin", "Admin#1");
+        var onUiThread = new List<bool>();
+        void Refresh(string open, Func<object, System.Collections.Specialized.INotifyCollectionChanged> list)
+        {
+            phone.Execute(open);
+            list(Shell.Current.CurrentPage.BindingContext).CollectionChanged += (_, _) => onUiThread.Add(MainThread.IsMainThread);
+            phone.Execute("refresh");
+        }
+        Refresh("menu Vendors", vm => ((ViewModels.Vendor.VendorsViewModel)vm).Vendors);
+        Refresh("menu Paybills", vm => ((ViewModels.Paybill.PaybillsViewModel)vm).Paybills);
+        Refresh("menu Users", vm => ((ViewModels.Authy.UsersViewModel)vm).Users);
+        Refresh("menu Accounts", vm => ((ViewModels.AccountsViewModel)vm).Accounts);
+        Refresh("menu Sales Summary", vm => ((ViewModels.SalesSummaryReportsViewModel)vm).ReportDtos);
+        phone.Execute("menu Txns");
+        Refresh("swipe 1", vm => ((ViewModels.SearchTxnViewModel)vm).SearchedTxns);
+        Assert.NotEmpty(onUiThread);
+        Assert.All(onUiThread, Assert.True);
     }
 
     [Fact]

@@ -1,3 +1,5 @@
+using System.Net;
+using System.Net.Sockets;
 using FenroRo.Backend;
 using FenroRo.Device;
 using Microsoft.AspNetCore.Builder;
@@ -39,6 +41,16 @@ public sealed class AppFixture : IAsyncLifetime
     /// A phone with its own preferences file (or the one given, to restart with a saved session).
     public Phone Phone(string prefs = null, string sms = null) =>
         new(Api, prefs ?? Path.Combine(Path.GetTempPath(), $"fenroro-test-{Guid.NewGuid():N}.json"), sms);
+
+    /// An address on this machine where nothing listens: the server cannot be reached.
+    public static Uri Unreachable()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return new Uri($"http://127.0.0.1:{port}");
+    }
 
     public Phone LoggedIn(string user, string password, string sms = null)
     {

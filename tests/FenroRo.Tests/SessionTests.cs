@@ -99,6 +99,12 @@ public class SessionTests : IClassFixture<AppFixture>
         Assert.Contains("ALERT \"Response\": Instructions to reset password sent", phone.Execute("tap Submit"));
         Assert.Contains("== LoginPage", phone.Execute("ok"));
         Assert.Contains("peter@fenroro.example", app.Data.ResetRequests);
+
+        phone.Execute("tap Forgot Password");
+        phone.Execute("type Email = peter@fenroro.example");
+        App.url = AppFixture.Unreachable();
+        Assert.Contains("ALERT \"Error\": Error msg : ", phone.Execute("tap Submit"));
+        Assert.Contains("== ForgotPasswordPage", phone.Execute("ok"));
     }
 
     [Fact]

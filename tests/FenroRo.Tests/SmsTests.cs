@@ -46,10 +46,20 @@ public class SmsTests : IClassFixture<AppFixture>
         phone.Execute("menu Sync Sms");
         Assert.Contains("ALERT \"Warning\": Setting not done, Kindly use the fields above", phone.Execute("tap Refresh"));
         phone.Execute("ok");
+        var session = Preferences.Get("TokensDetails", "");
+        Preferences.Remove("TokensDetails");                                     // the saved session is gone
+        Assert.Contains("ALERT \"Error\": Error msg : ", phone.Execute("tap Set"));
+        Assert.Contains("ALERT \"Warning\": Setting not done", phone.Execute("ok"));
+        phone.Execute("ok");
+        Preferences.Set("TokensDetails", session);
 
         phone.Execute("type Enter Paybill here = 400200");
         phone.Execute("type Type here = 10");
+        var vm = (ViewModels.Sms.SmsViewModel)Shell.Current.CurrentPage.BindingContext;
+        var rowsWhenFree = new List<int>();
+        vm.PropertyChanged += (_, e) => { if (e.PropertyName == nameof(vm.IsBusy) && !vm.IsBusy) rowsWhenFree.Add(vm.MissedTransactions.Count); };
         var screen = phone.Execute("tap Set");
+        Assert.Equal([2], rowsWhenFree);                                        // busy until the reload has its rows
         Assert.Contains("Entry #3 (Type here): 4", screen);                    // capped at 4 hours
         Assert.Contains("1. SLB1AAA111 |", screen);
         Assert.Contains("|  GRACE MUTUA  | 0733000111 | 500.00", screen);

@@ -100,43 +100,57 @@ public class TransactionTests : IClassFixture<AppFixture>
     public void Details_retry_edit_reverse_force_reverse_and_back()
     {
         var phone = app.LoggedIn("jane", "Jane#1");
-        var screen = phone.Execute("row 3");                        // QAB1000003: Success, no ExtRef
-        Assert.Contains("== TxnDetailsPage \"QAB1000003\"", screen);
-        Assert.Contains("MARY ATIENO", screen);
-        Assert.Contains("ALERT \"Alert\": Are you sure you want to retry", phone.Execute("tap Retry"));
-        Assert.Contains("ALERT \"Response\": Transaction QAB1000003 retried", phone.Execute("yes"));
-        phone.Execute("ok");
-        Assert.Equal("R3", Seeded("QAB1000003").ExtRef);
-
-        Assert.Contains("ALERT \"Alert\": Editing may yeild undesired results.", phone.Execute("tap Edit"));
-        Assert.Contains("ALERT \"Response\": Transaction QAB1000003 updated to Success", phone.Execute("yes"));
-        phone.Execute("ok");
-
-        Assert.Contains("ALERT \"Alert\": Reversing a successful transaction may result in loss of funds.", phone.Execute("tap Reverse"));
-        Assert.Contains("ALERT \"Response\": Transaction QAB1000003 reversed", phone.Execute("yes"));
-        phone.Execute("ok");
-        Assert.Equal(TransStatus.Reversal, Seeded("QAB1000003").Status);
-        Assert.Contains("== TransactionsPage", phone.Execute("tap Back"));
-
-        phone.Execute("row 2");                                     // QAB1000002: Failed, cannot be reversed plainly
+        var screen = phone.Execute("row 2");                        // QAB1000002: Failed, no ExtRef
+        Assert.Contains("== TxnDetailsPage \"QAB1000002\"", screen);
+        Assert.Contains("JOHN KAMAU", screen);
         phone.Execute("tap Reverse");
         Assert.Contains("ALERT \"Response\": Transaction QAB1000002 is Failed and cannot be reversed", phone.Execute("yes"));
         phone.Execute("ok");
+        Assert.Contains("ALERT \"Alert\": Are you sure you want to retry", phone.Execute("tap Retry"));
+        Assert.Contains("ALERT \"Response\": Transaction QAB1000002 retried", phone.Execute("yes"));
+        phone.Execute("ok");
+        Assert.Equal("R2", Seeded("QAB1000002").ExtRef);
+        Assert.Contains("== TransactionsPage", phone.Execute("tap Back"));
+
+        phone.Execute("row 3");                                     // QAB1000003: Success
+        Assert.Contains("ALERT \"Alert\": Reversing a successful transaction may result in loss of funds.", phone.Execute("tap Reverse"));
+        phone.Execute("tap Reverse");                               // a second tap while the first is open
+        Assert.Contains("ALERT \"Response\": Transaction QAB1000003 reversed", phone.Execute("yes"));
+        Assert.DoesNotContain("ALERT", phone.Execute("ok"));
+        Assert.Equal(TransStatus.Reversal, Seeded("QAB1000003").Status);
+        phone.Execute("tap Back");
+
+        phone.Execute("row 1");                                     // QAB1000001: Complete
         phone.Execute("tap Force Reversal");
-        Assert.Contains("ALERT \"Response\": Transaction QAB1000002 reversed", phone.Execute("yes"));
-        Assert.Equal(TransStatus.Reversal, Seeded("QAB1000002").Status);
+        Assert.Contains("ALERT \"Response\": Transaction QAB1000001 reversed", phone.Execute("yes"));
+        Assert.Equal(TransStatus.Reversal, Seeded("QAB1000001").Status);
+
+        var admin = app.LoggedIn("admin", "Admin#1");
+        var row = admin.Execute("show").Split('\n').First(l => l.Contains("QAB1000009")).Trim().Split('.')[0];
+        admin.Execute($"row {row}");                                // QAB1000009: Failed with ExtRef E9
+        Assert.Contains("ALERT \"Alert\": Editing may yeild undesired results.", admin.Execute("tap Edit"));
+        Assert.Contains("ALERT \"Response\": Transaction QAB1000009 updated to Success", admin.Execute("yes"));
+        Assert.Equal(TransStatus.Success, Seeded("QAB1000009").Status);
     }
 
     [Fact]
-    public void Retry_is_refused_for_a_failed_transaction_or_one_with_an_external_reference()
+    public void Retry_and_edit_are_refused_unless_the_transaction_failed_without_or_with_a_reference()
     {
         var phone = app.LoggedIn("jane", "Jane#1");
-        phone.Execute("row 2");                                      // QAB1000002: Failed
+        phone.Execute("row 3");                                      // QAB1000003: Success, no ExtRef
         Assert.Contains("ALERT \"Response\": Transaction is not in a failed stated", phone.Execute("tap Retry"));
+        phone.Execute("ok");
+        Assert.Contains("ALERT \"Response\": Transaction not in a failed state", phone.Execute("tap Edit"));
+        phone.Execute("ok");
+        phone.Execute("tap Back");
+        phone.Execute("row 2");                                      // QAB1000002: Failed, no ExtRef: retried, not edited
+        Assert.Contains("ALERT \"Response\": Transaction not in a failed state", phone.Execute("tap Edit"));
         phone.Execute("ok");
         phone.Execute("tap Back");
         phone.Execute("row 1");                                      // QAB1000001: ExtRef S1
         Assert.Contains("ALERT \"Response\": Transaction is not in a failed stated", phone.Execute("tap Retry"));
+        Assert.Equal((TransStatus.Success, null), (Seeded("QAB1000003").Status, Seeded("QAB1000003").MsgLog));
+        Assert.Equal(TransStatus.Failed, Seeded("QAB1000002").Status);
         Assert.Null(Seeded("QAB1000001").MsgLog);
     }
 

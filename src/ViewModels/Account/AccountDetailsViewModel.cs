@@ -30,9 +30,8 @@ namespace FenroRo.ViewModels.Account
                 try
                 {
                     IsBusy = true;
-                    // The request body is a freshly constructed UpdateAccountDto; nothing from
-                    // DetailedAccountDto is copied into it here.
-                    UpdateAccountDto model = new UpdateAccountDto();
+                    // The request body carries the account passed in through navigation.
+                    UpdateAccountDto model = new UpdateAccountDto { AccountName = DetailedAccountDto.AccountName };
                     ResponseManager response = await _accountService.EditAccount(model);
                     await Shell.Current.DisplayAlert("Response", response.Message, "OK");
                 }

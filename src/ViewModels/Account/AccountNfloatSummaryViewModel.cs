@@ -49,7 +49,7 @@ namespace FenroRo.ViewModels.Account
             // The picker allows a range of at most the last six months.
             MinDate = DateTime.Today.AddMonths(-6); // Minimum date to six months ago
             MaxDate = DateTime.Today.AddDays(1).AddMilliseconds(-1); // Set max date to end of today
-            // Holds 23:59:59.999; it is added to SelectedDateTo when the request is built.
+            // Holds 23:59:59.999; it is added to SelectedDateTo's date when the request is built.
             SelectedTimeTo = DateTime.Today.AddDays(1).AddMilliseconds(-1).TimeOfDay; // Set current time to end of the day
             _accountService = accountService;
         }
@@ -73,7 +73,7 @@ namespace FenroRo.ViewModels.Account
                 }
 
                 // Format the dates
-                var txtendDate = SelectedDateTo.Add(SelectedTimeTo).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+                var txtendDate = SelectedDateTo.Date.Add(SelectedTimeTo).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
                 // Dates are sent as invariant-culture strings so the device locale cannot change
                 // the format.
                 var model = new AccountNfloatDto

@@ -24,9 +24,8 @@ namespace FenroRo.ViewModels.Account
         [RelayCommand]
         async void AddFloat()
         {
-            // Proceeds when any one field is filled, so the others can still be null in the
-            // request.
-            if(Amount != null || DestAccount != null || MpesaNo != null){
+            // Proceeds only when all three fields are filled.
+            if(Amount != null && DestAccount != null && MpesaNo != null){
 
                 if (IsBusy) return;
                 try

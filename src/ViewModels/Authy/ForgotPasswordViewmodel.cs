@@ -23,12 +23,24 @@ namespace FenroRo.ViewModels.Authy
             {
                 if (IsBusy)
                     return;
-                await _authyService.ForgotPassword(Email);
-                // This confirmation is shown after the service call returns, whatever it reports.
-                await Shell.Current.DisplayAlert("Response", "Instructions to reset password sent to your email inbox", "OK");
-                // The "///" route prefix replaces the navigation stack, so Back does not return to
-                // this page.
-                await Shell.Current.GoToAsync($"///LoginPage");
+                try
+                {
+                    IsBusy = true;
+                    await _authyService.ForgotPassword(Email);
+                    // This confirmation is shown after the service call returns, whatever it reports.
+                    await Shell.Current.DisplayAlert("Response", "Instructions to reset password sent to your email inbox", "OK");
+                    // The "///" route prefix replaces the navigation stack, so Back does not return to
+                    // this page.
+                    await Shell.Current.GoToAsync($"///LoginPage");
+                }
+                catch (Exception ex)
+                {
+                    await Shell.Current.DisplayAlert("Error", $"Error msg : {ex.Message}", "OK");
+                }
+                finally
+                {
+                    IsBusy = false;
+                }
             }
         }
 

@@ -33,10 +33,10 @@ namespace FenroRo.ViewModels.Authy
         [RelayCommand]
         private async void UserDetail()
         {
-            // The alert does not stop the method; execution continues past it.
             if (DetailedUserDto == null)
             {
                 await Shell.Current.DisplayAlert("Response", "Null state", "OK");
+                return;
             }
 
             // Ignores the request while another user call is running.
@@ -67,6 +67,7 @@ namespace FenroRo.ViewModels.Authy
             if (DetailedUserDto == null)
             {
                 await Shell.Current.DisplayAlert("Response", "Null state", "OK");
+                return;
             }
 
             if (IsBusy)
@@ -80,9 +81,9 @@ namespace FenroRo.ViewModels.Authy
                 EditUserDto editUser = _mapper.Map<EditUserDto>(DetailedUserDto);
                 var response = await _userService.UpdateUser(editUser);
                 await Shell.Current.DisplayAlert("Response", response.Message ?? "", "OK");
-                // Refreshes the details after the update; IsBusy is still true here, so that call
-                // returns at its busy check.
-                UserDetail();
+                // Refreshes the details after the update here rather than through UserDetail, which
+                // would stop at IsBusy, still true.
+                DetailedUserDto = await _userService.UserDetails(DetailedUserDto.Id);
             }
             catch (Exception ex)
             {

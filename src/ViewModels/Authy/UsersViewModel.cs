@@ -25,8 +25,8 @@ namespace FenroRo.ViewModels.Authy
         [RelayCommand]
         void GetUserList()
         {
-            // Runs on a thread-pool thread, and the returned task is not awaited.
-            Task.Run(async () =>
+            // Runs on the UI thread, where the bound list is changed; it is not awaited.
+            MainThread.BeginInvokeOnMainThread(async () =>
             {
                 // Skips a new load while one is running, so the list is not cleared and refilled
                 // twice at once.

@@ -81,7 +81,8 @@ public partial class DetailsPaybillViewModel : BaseViewModel
                 UpdatePaybillDto detailedUpdatePaybillDto = _mapper.Map<UpdatePaybillDto>(DetailedPaybillDto);
                 var txn = await _paybillService.EditPaybill(detailedUpdatePaybillDto);
                 await Shell.Current.DisplayAlert("Response", $"{txn.Message}", "OK");
-                this.PaybillDetail();
+                // Fetched here rather than through PaybillDetail, which would stop at IsBusy, still true.
+                DetailedPaybillDto = await _paybillService.PaybillDetails(DetailedPaybillDto.Id);
 
             }
             catch (Exception ex)

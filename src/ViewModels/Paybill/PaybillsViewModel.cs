@@ -29,9 +29,9 @@ namespace FenroRo.ViewModels.Paybill
         [RelayCommand]
         void GetPaybills()
         {
-            // Runs on a thread-pool thread, so the constructor returns at once and the returned
-            // task is not awaited.
-            Task.Run(async () =>
+            // Runs on the UI thread, where the bound list is changed; the constructor does not wait
+            // for the load.
+            MainThread.BeginInvokeOnMainThread(async () =>
             {
                 // Ignores a new request while a load is running, so two loads never clear and
                 // refill the list together.

@@ -37,11 +37,18 @@ namespace FenroRo.ViewModels.Paybill
                     TransId = TransId,
                     AccNo = AccNo
                 };
-                var response = await _paybillService.TransactionStatusQuery(data);
-                // A null message from the service shows an empty alert rather than failing.
-                await Shell.Current.DisplayAlert("Sent", response.Message ?? "", "OK");
-                // Goes back to the paybills route after the result is shown.
-                await Shell.Current.GoToAsync($"//PaybillsPage");
+                try
+                {
+                    var response = await _paybillService.TransactionStatusQuery(data);
+                    // A null message from the service shows an empty alert rather than failing.
+                    await Shell.Current.DisplayAlert("Sent", response.Message ?? "", "OK");
+                    // Goes back to the paybills route after the result is shown.
+                    await Shell.Current.GoToAsync($"//PaybillsPage");
+                }
+                catch (Exception ex)
+                {
+                    await Shell.Current.DisplayAlert("Error", $"Error msg : {ex.Message}", "OK");
+                }
             }
 
         }

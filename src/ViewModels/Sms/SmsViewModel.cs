@@ -144,7 +144,7 @@ public partial class SmsViewModel : BaseViewModel
 
     /// <summary>
     /// Saves the entered paybills and sync window as the settings, then reloads the list. The
-    /// finally block runs the reload even when saving threw.
+    /// finally block runs the reload even when saving threw, once the error is shown.
     /// </summary>
     [RelayCommand]
     async void SetMpesaSyncData()
@@ -183,15 +183,15 @@ public partial class SmsViewModel : BaseViewModel
             };
             Preferences.Set(nameof(MpesaSyncDto), JsonConvert.SerializeObject(mpesasyncdto));
         }
-        catch (Exception)
+        catch (Exception ex)
         {
-
+            await Shell.Current.DisplayAlert("Error", $"Error msg : {ex.Message}", "OK");
         }
         finally
         {
-
-            this.SysnSmes();
+            // Cleared before the reload, which holds IsBusy itself until it ends.
             IsBusy = false;
+            this.SysnSmes();
         }
     }
 

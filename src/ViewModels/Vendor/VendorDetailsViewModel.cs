@@ -34,12 +34,14 @@ public partial class VendorDetailsViewModel : BaseViewModel
     [RelayCommand]
     async void VendorDetail()
     {
-        // Execution continues after the alert, so a null VendorDto goes on to a null dereference
-        // that the catch reports as an error.
+        // A null VendorDto is told and nothing is fetched.
         if (VendorDto is null)
+        {
             await Shell.Current.DisplayAlert("Response",
           "Null state",
           "OK");
+            return;
+        }
 
 
         if (IsBusy)
@@ -71,11 +73,14 @@ public partial class VendorDetailsViewModel : BaseViewModel
     [RelayCommand]
     async void EditVendor()
     {
-        // As in VendorDetail, a null VendorDto falls through to the mapper call below.
+        // As in VendorDetail, a null VendorDto is told and nothing is sent.
         if (VendorDto is null)
+        {
             await Shell.Current.DisplayAlert("Response",
          "Null state",
          "OK");
+            return;
+        }
 
         if (IsBusy)
             return;
@@ -89,9 +94,8 @@ public partial class VendorDetailsViewModel : BaseViewModel
            $"{response.Message}",
            "OK");
 
-            // VendorDetail checks IsBusy, which is still true here, so this call returns without
-            // fetching anything.
-            VendorDetail();
+            // Fetched here rather than through VendorDetail, which would stop at IsBusy, still true.
+            VendorDto = await _vendorService.VendorDetails(VendorDto.Id);
         }
         catch (Exception ex)
         {

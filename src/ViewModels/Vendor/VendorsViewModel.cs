@@ -25,8 +25,8 @@ public partial  class VendorsViewModel : BaseViewModel
     {
         _vendorService = vendorService;
         Title = "Vendor List";
-        // The constructor starts the first load without waiting; Vendors fills in later on a
-        // thread-pool thread.
+        // The constructor starts the first load without waiting; Vendors fills in later on the UI
+        // thread.
         GetVendorList();
     }
 
@@ -35,9 +35,9 @@ public partial  class VendorsViewModel : BaseViewModel
      void GetVendorList()
     {
     
-        // The work runs through Task.Run, so alerts and collection changes happen off the UI
-        // thread, and the command finishes before loading ends.
-        Task.Run(async () =>
+        // The work runs on the UI thread, so alerts and collection changes happen there, and the
+        // command finishes before loading ends.
+        MainThread.BeginInvokeOnMainThread(async () =>
         {
             if (IsBusy)
                 return;
