@@ -1,3 +1,7 @@
+using FenroRo.Services;
+using SharedModels;
+using SharedModels.Vendor;
+
 namespace FenroRo.Tests;
 
 public class AdminTests : IClassFixture<AppFixture>
@@ -97,6 +101,20 @@ public class AdminTests : IClassFixture<AppFixture>
         phone.Execute("row 3");
         phone.Execute("type #1 = new@fenroro.example");               // Email
         Assert.Contains("Entry #1 (): jane@fenroro.example\n", phone.Execute("refresh"));
+    }
+
+    [Fact]
+    public async Task A_failed_edit_after_a_saved_one_is_answered_as_failed()
+    {
+        app.LoggedIn("admin", "Admin#1");
+        var paybills = new PaybillService(null, null);
+        Assert.True((await paybills.EditPaybill(new UpdatePaybillDto { Id = 1, Name = "Main Paybill" })).IsSuccess);
+        var failed = await paybills.EditPaybill(new UpdatePaybillDto { Id = 99 });
+        Assert.Equal((false, "paybill update Failed, No paybill 99"), (failed.IsSuccess, failed.Message));
+
+        var vendors = new VendorService(null);
+        Assert.True((await vendors.EditVendor(new UpdateVendorsDto { Id = 1 })).IsSuccess);
+        Assert.False((await vendors.EditVendor(new UpdateVendorsDto { Id = 99 })).IsSuccess);
     }
 
     [Fact]
