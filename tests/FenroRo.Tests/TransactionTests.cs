@@ -10,6 +10,8 @@ public class TransactionTests : IClassFixture<AppFixture>
     public TransactionTests(AppFixture fixture) => app = fixture.Reseed();
 
     static int Rows(string screen) => Regex.Matches(screen, @"^  \d+\. ", RegexOptions.Multiline).Count;
+    /// The number of the list row that shows the transaction.
+    static string RowOf(string screen, string id) => screen.Split('\n').First(l => l.Contains(id)).Trim().Split('.')[0];
     Txn Seeded(string id) => app.Data.Transactions.Single(t => t.TransactionId == id);
 
     [Fact]
@@ -126,8 +128,7 @@ public class TransactionTests : IClassFixture<AppFixture>
         Assert.Equal(TransStatus.Reversal, Seeded("QAB1000001").Status);
 
         var admin = app.LoggedIn("admin", "Admin#1");
-        var row = admin.Execute("show").Split('\n').First(l => l.Contains("QAB1000009")).Trim().Split('.')[0];
-        admin.Execute($"row {row}");                                // QAB1000009: Failed with ExtRef E9
+        admin.Execute($"row {RowOf(admin.Execute("show"), "QAB1000009")}");                                // QAB1000009: Failed with ExtRef E9
         Assert.Contains("ALERT \"Alert\": Editing may yeild undesired results.", admin.Execute("tap Edit"));
         Assert.Contains("ALERT \"Response\": Transaction QAB1000009 updated to Success", admin.Execute("yes"));
         Assert.Equal(TransStatus.Success, Seeded("QAB1000009").Status);
@@ -158,8 +159,7 @@ public class TransactionTests : IClassFixture<AppFixture>
     public void Double_tapping_a_row_force_reverses_it_after_confirmation()
     {
         var phone = app.LoggedIn("admin", "Admin#1");
-        var row = phone.Execute("show").Split('\n').First(l => l.Contains("QAB1000005"));
-        var n = row.Trim().Split('.')[0];
+        var n = RowOf(phone.Execute("show"), "QAB1000005");
         Assert.Contains("Are you sure you want to reverse the QAB1000005 ALI HASSAN 0777777777 1000?", phone.Execute($"row2 {n}"));
         phone.Execute("no");
         Assert.Equal(TransStatus.Complete, Seeded("QAB1000005").Status);
