@@ -19,11 +19,11 @@ namespace FenroRo.Converters
 
             if (status == TransStatus.Complete)
             {
-                return Color.FromRgba(0, 0, 0, 0);
+                return Colors.Transparent;
             }
             else
             {
-                return Color.FromRgb(139, 0, 0);
+                return Colors.DarkRed;
             }
         }
 

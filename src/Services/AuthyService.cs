@@ -87,7 +87,7 @@ namespace FenroRo.Services
 
                 foreach (Claim claim in claims)
                 {
-                    if (claim.Type == "http://schemas.microsoft.com/ws/2008/06/identity/claims/role")
+                    if (claim.Type == ClaimTypes.Role)
                     {
                         roles = roles.Trim() + claim.Value.ToUpper() + ';';
                     }

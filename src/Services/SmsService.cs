@@ -310,7 +310,7 @@ namespace FenroRo.Services
                 var jwtSecurityToken = new JwtSecurityToken(bearerToken);
                 foreach (var claim in jwtSecurityToken.Claims)
                 {
-                    if (claim.Type == "http://schemas.xmlsoap.org/ws/2005/05/identity/claims/nameidentifier")
+                    if (claim.Type == ClaimTypes.NameIdentifier)
                     {
                         UserId = claim.Value;
                     }

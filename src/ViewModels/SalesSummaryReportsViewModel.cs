@@ -144,9 +144,9 @@ namespace FenroRo.ViewModels
                 {
                 };
                 requestParams.PageSize = 1000;
-                // DateTime.Parse of this string gives DateTime.MinValue.Date (year 1, January 1),
-                // so a picker left at its default minimum is sent as no lower bound.
-                if (SelectedDateFrom.Date != DateTime.Parse("01/01/0001"))
+                // A picker left at its default, DateTime.MinValue (year 1, January 1), is sent as
+                // no lower bound.
+                if (SelectedDateFrom.Date != DateTime.MinValue)
                 {
                     // The date part and the picked time are joined; for example, 2024-03-01 plus
                     // 08:30:00 gives 2024-03-01 08:30:00.
@@ -157,7 +157,7 @@ namespace FenroRo.ViewModels
                     DateTime date = DateTime.ParseExact(dateString, "MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
                     requestParams.DateFrom = date;
                 }
-                if (SelectedDateTo.Date != DateTime.Parse("01/01/0001"))
+                if (SelectedDateTo.Date != DateTime.MinValue)
                 {
                     DateTime dateTime2 = SelectedDateTo + SelectedTimeTo;
                     string dateString2 = dateTime2.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture);

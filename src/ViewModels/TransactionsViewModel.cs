@@ -222,7 +222,7 @@ namespace FenroRo.ViewModels
                 };
                 // A picker still holding the default DateTime (year 1) adds no lower bound, and
                 // the request then carries no DateFrom.
-                if (SelectedDateFrom.Date != DateTime.Parse("01/01/0001"))
+                if (SelectedDateFrom.Date != DateTime.MinValue)
                 {
                     // The date part is combined with the picker's time of day. With the defaults,
                     // 30 days ago plus 00:00:00 gives midnight at the start of that day.
@@ -236,7 +236,7 @@ namespace FenroRo.ViewModels
                     requestParams.DateFrom = DateTime.ParseExact(StartDateTime_Str, "MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None);
                 }
 
-                if (SelectedDateTo.Date != DateTime.Parse("01/01/0001"))
+                if (SelectedDateTo.Date != DateTime.MinValue)
                 {
                     DateTime dateTimeTo = SelectedDateTo.Add(SelectedTimeTo);
 
