@@ -11,8 +11,7 @@ using static Microsoft.Maui.Networking.Connectivity;
 
 public partial class App : Application
 {
-    private static readonly Uri uri = new Uri("https://mobiapp.example");
-    public static Uri url = uri;
+    public static Uri url = new Uri("https://mobiapp.example");
     public static ResponseTokenDto TokensDetails;
     public static MpesaSyncDto MpesaSyncDto;
 

@@ -63,7 +63,7 @@ namespace FenroRo.Services
                 }
                 else
                 {
-                    var results1 = JsonConvert.DeserializeObject<ResponseManager>(apiResponse); ;
+                    var results1 = JsonConvert.DeserializeObject<ResponseManager>(apiResponse);
                     results = new ResponseTokenDto();
                     results.MessageResponse = results1.Message;
                 }

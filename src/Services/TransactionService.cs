@@ -170,7 +170,7 @@ namespace FenroRo.Services
             string data = httpResponse.Content.ReadAsStringAsync().Result;
             // The status code is not checked; an error body that is not a transaction list makes
             // the deserializer throw.
-            return JsonConvert.DeserializeObject<List<DetailedTransactionDto>>(data); ;
+            return JsonConvert.DeserializeObject<List<DetailedTransactionDto>>(data);
         }
 
         /// <summary>
@@ -178,8 +178,7 @@ namespace FenroRo.Services
         /// </summary>
         public async Task<List<DetailedTransactionDto>> TxnsListAdmin(RequestParams requestParams, string select, string selected)
         {
-            var data = await GetAllTxn(requestParams);
-            return data;
+            return await GetAllTxn(requestParams);
         }
 
         #region MyRegion

@@ -51,7 +51,7 @@ namespace FenroRo.ViewModels
 
                     if (!result) return;
 
-                    var response = await ((ITransactionService)_transactionService).AddTxn(model);
+                    var response = await _transactionService.AddTxn(model);
                     await Shell.Current.DisplayAlert("Response", response.Message ?? "", "OK");
                     // Only a successful response leaves the page; on failure the entered values
                     // stay for another try.

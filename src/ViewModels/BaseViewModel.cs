@@ -23,7 +23,7 @@ public partial class BaseViewModel : ObservableObject
 
     [ObservableProperty] string title;
     [ObservableProperty] string appVersion = " v" + AppInfo.Version.ToString();
-    [ObservableProperty] string userName = AppInfo.Name.ToString().ToUpper();
+    [ObservableProperty] string userName = AppInfo.Name.ToUpper();
 
     /// <summary>
     /// Only the admin flag is computed at construction; IsSysAdminRole, IsP2pRole and SetUserName

@@ -329,7 +329,7 @@ namespace FenroRo.ViewModels
             SelectedDateFrom = DateTime.Today.AddDays(-30);
             SelectedDateTo = DateTime.Today;
             // DateTime.Today has a zero time part, so this sets the start time to midnight.
-            SelectedTimeFrom = DateTime.Today.TimeOfDay; ;
+            SelectedTimeFrom = DateTime.Today.TimeOfDay;
             SelectedTimeTo = DateTime.Today.AddDays(1).AddMilliseconds(-1).TimeOfDay;
             // Reset only clears the inputs; it does not reload the report, so the shown rows stay
             // until Filter runs again.

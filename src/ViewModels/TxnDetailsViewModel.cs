@@ -50,16 +50,13 @@ public partial class TxnDetailsViewModel : BaseViewModel
             try
             {
                 IsBusy = true;
-                var model = new DetailedTransactionDto();
-                model = DetailedTransactionDto;
                 // IsBusy is already true during the prompt, so answering No returns through
                 // finally and clears it.
                 var answer = await Shell.Current.DisplayAlert("Alert", $"Are you sure you want to retry the transaction? Click Yes to proceed or No to cancel", "Yes", "No");
                 if (!answer) return;
 
-                // model refers to the same object as DetailedTransactionDto, so the service
-                // receives the bound instance itself.
-                var response = await _transactionService.RetryTxn(model);
+                // The service receives the bound instance itself.
+                var response = await _transactionService.RetryTxn(DetailedTransactionDto);
                 await Shell.Current.DisplayAlert("Response",
                     $"{response.Message}",
                     "OK");

@@ -42,7 +42,6 @@ public partial class DetailsPaybillViewModel : BaseViewModel
             {
                 IsBusy = true;
                 IsRefreshing = true;
-                UpdatePaybillDto detailedUpdatePaybillDto = _mapper.Map<UpdatePaybillDto>(DetailedPaybillDto);
                 DetailedPaybillDto = await _paybillService.PaybillDetails(DetailedPaybillDto.Id);
 
 

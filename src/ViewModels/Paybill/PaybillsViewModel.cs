@@ -40,7 +40,6 @@ namespace FenroRo.ViewModels.Paybill
                 try
                 {
                     IsBusy = true;
-                    var requestParams = new SharedModels.RequestParams();
                     var data = await _paybillService.Paybills();
                     // Replaces the list contents in place, so the bound view keeps the same
                     // collection instance.

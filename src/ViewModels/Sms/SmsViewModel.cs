@@ -104,7 +104,7 @@ public partial class SmsViewModel : BaseViewModel
 
             }
 
-            List<DetailedTransactionDto> SmesMpesaList = new();
+            List<DetailedTransactionDto> SmesMpesaList;
             // P2P users read Airtel Money messages for the user; everyone else reads M-Pesa
             // messages for Paybill.
             if (IsP2p)
@@ -250,8 +250,7 @@ public partial class SmsViewModel : BaseViewModel
             if (IsNotBusy)
             {
                 IsBusy = true;
-                List<DetailedTransactionDto> SmesMpesaList = new();
-                SmesMpesaList = await _smsService.ReadAirtelMoneySmes("", this.TimetoSync);
+                List<DetailedTransactionDto> SmesMpesaList = await _smsService.ReadAirtelMoneySmes("", this.TimetoSync);
                 MissedTransactions.Clear();
                 foreach (DetailedTransactionDto detailedTransactionDto in SmesMpesaList)
                 {
