@@ -55,7 +55,7 @@ namespace FenroRo.Services
                 results = JsonConvert.DeserializeObject<ResponseTokenDto>(apiResponse);
                 // A 2xx reply with no access token is read again as a ResponseManager so the
                 // caller can show the server's message. If that reply carries no Message either,
-                // results1 is null and the next lines throw.
+                // reply is null and the next lines throw.
                 if (results != null && !String.IsNullOrEmpty(results.AccessToken))
                 {
                     var roles = await GetAllRoles(results.AccessToken);
@@ -63,9 +63,9 @@ namespace FenroRo.Services
                 }
                 else
                 {
-                    var results1 = JsonConvert.DeserializeObject<ResponseManager>(apiResponse);
+                    var reply = JsonConvert.DeserializeObject<ResponseManager>(apiResponse);
                     results = new ResponseTokenDto();
-                    results.MessageResponse = results1.Message;
+                    results.MessageResponse = reply.Message;
                 }
             }
             return results;
@@ -82,8 +82,8 @@ namespace FenroRo.Services
             {
                 // Parses the token without checking its signature or expiry, so the roles are only
                 // as reliable as the token the server issued. A malformed string throws here.
-                var tokenS = new JwtSecurityToken(bearerToken);
-                var claims = tokenS.Claims;
+                var jwtSecurityToken = new JwtSecurityToken(bearerToken);
+                var claims = jwtSecurityToken.Claims;
 
                 foreach (Claim claim in claims)
                 {

@@ -34,16 +34,16 @@ namespace FenroRo.Services
             using var client = new HttpClient();
             await App.CheckLoginStatus(client);
 
-            var empList = new List<CustomerSalesSummaryDto>();
+            var customerList = new List<CustomerSalesSummaryDto>();
             using var response = await client.GetAsync($"/api/Customer/SalesByCustomer");
 
             if (response.IsSuccessStatusCode)
             {
                 var apiResponse = response.Content.ReadAsStringAsync().Result;
 
-                empList = JsonConvert.DeserializeObject<List<CustomerSalesSummaryDto>>(apiResponse);
+                customerList = JsonConvert.DeserializeObject<List<CustomerSalesSummaryDto>>(apiResponse);
 
-                return empList.Take(200);
+                return customerList.Take(200);
             }
             return null;
         }     

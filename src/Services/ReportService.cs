@@ -54,15 +54,15 @@ namespace FenroRo.Services
         {
             using var client = new HttpClient();
             await App.CheckLoginStatus(client);
-            var reportList = new BalanceSheetDto();
+            var balanceSheet = new BalanceSheetDto();
             using HttpResponseMessage response = await client.GetAsync($"{App.url}/api/Report/BalanceSheet?BankBal={balanceSheetParam.BankBal}&Username={balanceSheetParam.Username}");
             if (response.IsSuccessStatusCode)
             {
                 var summaryResponse = response.Content.ReadAsStringAsync().Result;
-                reportList = JsonConvert.DeserializeObject<BalanceSheetDto>(summaryResponse);
+                balanceSheet = JsonConvert.DeserializeObject<BalanceSheetDto>(summaryResponse);
 
             }
-            return reportList;
+            return balanceSheet;
         }
         
     }

@@ -125,11 +125,11 @@ namespace FenroRo.Services
 
 
                             var dateItem = item.Substring(item.IndexOf("on ")).Replace("on ", "");
-                            var dateItem1 = dateItem.Substring(0, dateItem.IndexOf("Ksh")).Replace("Ksh", "");
-                            dateItem1 = dateItem1.Replace("at ", "").Trim();
+                            var dateText = dateItem.Substring(0, dateItem.IndexOf("Ksh")).Replace("Ksh", "");
+                            dateText = dateText.Replace("at ", "").Trim();
                             string[] formats = { "dd/MM/yy h:mm tt", "dd/M/yy h:mm tt", "d/M/yy h:mm tt", "d/MM/yy h:mm tt" };
                             DateTime DateTransServed;
-                            DateTime.TryParseExact(dateItem1, formats, System.Globalization.CultureInfo.InvariantCulture,
+                            DateTime.TryParseExact(dateText, formats, System.Globalization.CultureInfo.InvariantCulture,
                                System.Globalization.DateTimeStyles.None, out DateTransServed);
                             if ((DateTime.Now < DateTransServed.AddHours(TimetoSync)))
                             {
@@ -211,22 +211,21 @@ namespace FenroRo.Services
 
 
                             var dateItem = item.Substring(item.IndexOf('>')).Replace(">", "");
-                            var dateItem1 = DateTimeOffset.FromUnixTimeMilliseconds(Convert.ToInt64(dateItem));
-                            DateTime dateTimeItem = dateItem1.DateTime;
+                            var dateOffset = DateTimeOffset.FromUnixTimeMilliseconds(Convert.ToInt64(dateItem));
+                            DateTime dateTimeItem = dateOffset.DateTime;
                             DateTime time24 = dateTimeItem.AddHours(3);
                             if ((DateTime.Now < time24.AddHours(2)))
                             {
-                                string RawTransactionMpesa = item.Substring(12, item.IndexOf("Bonus Airtime")).Replace("Bonus Airtime", "").Trim();
-                                var Receipt = RawTransactionMpesa.Substring(0, RawTransactionMpesa.IndexOf("Successful")).Trim();
-                                string MpesaAmount = RawTransactionMpesa.Substring(RawTransactionMpesa.IndexOf("Ksh")).Replace("Ksh", "");
-                                MpesaAmount = MpesaAmount.Substring(0, MpesaAmount.IndexOf(" to ")).Trim();
-                                string Name = RawTransactionMpesa.Substring(RawTransactionMpesa.IndexOf(" to ")).Replace(" to ", "");
-                                Name = Name.Substring(0, Name.IndexOf('.'));
-                                var MpesaAccount = Name;
+                                string RawTransactionAirtel = item.Substring(12, item.IndexOf("Bonus Airtime")).Replace("Bonus Airtime", "").Trim();
+                                var Receipt = RawTransactionAirtel.Substring(0, RawTransactionAirtel.IndexOf("Successful")).Trim();
+                                string AirtelAmount = RawTransactionAirtel.Substring(RawTransactionAirtel.IndexOf("Ksh")).Replace("Ksh", "");
+                                AirtelAmount = AirtelAmount.Substring(0, AirtelAmount.IndexOf(" to ")).Trim();
+                                string AirtelAccount = RawTransactionAirtel.Substring(RawTransactionAirtel.IndexOf(" to ")).Replace(" to ", "");
+                                AirtelAccount = AirtelAccount.Substring(0, AirtelAccount.IndexOf('.'));
                                 var TransactionRequestDto = new TransactionRequestDto();
                                 TransactionRequestDto.Mref = Receipt;
-                                TransactionRequestDto.AccountNumber = MpesaAccount;
-                                TransactionRequestDto.Amount = Convert.ToDecimal(MpesaAmount);
+                                TransactionRequestDto.AccountNumber = AirtelAccount;
+                                TransactionRequestDto.Amount = Convert.ToDecimal(AirtelAmount);
                                 TransactionRequestDto.IntOn = time24;
                                 transactionRequestDtos.Add(TransactionRequestDto);
                             }

@@ -181,8 +181,6 @@ namespace FenroRo.Services
             return await GetAllTxn(requestParams);
         }
 
-        #region MyRegion
-
         /// <summary>
         /// Returns an empty list rather than null when the request fails.
         /// </summary>
@@ -202,7 +200,6 @@ namespace FenroRo.Services
 
             return transactionlist;
         }
-        #endregion
 
 
         public async Task<ResponseManager> AddFloat(PushRequest transaction)

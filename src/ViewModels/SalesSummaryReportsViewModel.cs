@@ -88,7 +88,7 @@ namespace FenroRo.ViewModels
                 try
                 {
                     IsBusy = true;
-                    EumList();
+                    EnumList();
                     // An empty RequestParams is sent here, so the first load uses whatever the
                     // service treats as unfiltered, not the date range shown in the pickers.
                     var requestParams = new RequestParams
@@ -138,7 +138,7 @@ namespace FenroRo.ViewModels
             try
             {
                 IsBusy = true;
-                EumList();
+                EnumList();
 
                 var requestParams = new RequestParams
                 {
@@ -150,19 +150,19 @@ namespace FenroRo.ViewModels
                 {
                     // The date part and the picked time are joined; for example, 2024-03-01 plus
                     // 08:30:00 gives 2024-03-01 08:30:00.
-                    DateTime dateTime = SelectedDateFrom + SelectedTimeFrom;
+                    DateTime dateTimeFrom = SelectedDateFrom + SelectedTimeFrom;
                     // Formatting to whole seconds and parsing back drops the fractional part, so
                     // the end-of-day default 23:59:59.999 reaches the service as 23:59:59.
-                    string dateString = dateTime.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
-                    DateTime date = DateTime.ParseExact(dateString, "MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
-                    requestParams.DateFrom = date;
+                    string dateStringFrom = dateTimeFrom.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
+                    DateTime dateFrom = DateTime.ParseExact(dateStringFrom, "MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
+                    requestParams.DateFrom = dateFrom;
                 }
                 if (SelectedDateTo.Date != DateTime.MinValue)
                 {
-                    DateTime dateTime2 = SelectedDateTo + SelectedTimeTo;
-                    string dateString2 = dateTime2.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
-                    DateTime date2 = DateTime.ParseExact(dateString2, "MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
-                    requestParams.DateTo = date2;
+                    DateTime dateTimeTo = SelectedDateTo + SelectedTimeTo;
+                    string dateStringTo = dateTimeTo.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
+                    DateTime dateTo = DateTime.ParseExact(dateStringTo, "MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
+                    requestParams.DateTo = dateTo;
                 }
                 // Paybill is always set, even when SearchText is null or empty; after a reset it
                 // is the empty string.
@@ -248,7 +248,7 @@ namespace FenroRo.ViewModels
             }
         }
         [RelayCommand]
-        async void EumList()
+        async void EnumList()
         {
             if (TransactionTypes.Count == 0)
             {
@@ -258,8 +258,8 @@ namespace FenroRo.ViewModels
 
                 foreach (var item in transactionTypes)
                 {
-                    var eum = new TransactionTypeList { Name = item };
-                    TransactionTypes.Add(eum);
+                    var pickerItem = new TransactionTypeList { Name = item };
+                    TransactionTypes.Add(pickerItem);
                 }
             }
             if (ServiceLists.Count == 0)
@@ -268,8 +268,8 @@ namespace FenroRo.ViewModels
 
                 foreach (var item in serviceTypes)
                 {
-                    var eum = new ServiceList { Name = item };
-                    ServiceLists.Add(eum);
+                    var pickerItem = new ServiceList { Name = item };
+                    ServiceLists.Add(pickerItem);
                 }
             }
             if (ProviderLists.Count == 0)
@@ -278,8 +278,8 @@ namespace FenroRo.ViewModels
 
                 foreach (var item in providerTypes)
                 {
-                    var eum = new ProviderList { Name = item };
-                    ProviderLists.Add(eum);
+                    var pickerItem = new ProviderList { Name = item };
+                    ProviderLists.Add(pickerItem);
                 }
             }
             if (TransStatusTypeLists.Count == 0)
@@ -288,8 +288,8 @@ namespace FenroRo.ViewModels
 
                 foreach (var item in transStatusTypes)
                 {
-                    var eum = new TransStatusTypeList { Name = item };
-                    TransStatusTypeLists.Add(eum);
+                    var pickerItem = new TransStatusTypeList { Name = item };
+                    TransStatusTypeLists.Add(pickerItem);
                 }
             }
             if (GroupByLists.Count == 0)
@@ -298,8 +298,8 @@ namespace FenroRo.ViewModels
 
                 foreach (var item in groupByTypes)
                 {
-                    var eum = new GroupByList { Name = item };
-                    GroupByLists.Add(eum);
+                    var pickerItem = new GroupByList { Name = item };
+                    GroupByLists.Add(pickerItem);
                 }
             }
             if (SearchByLists.Count == 0)
@@ -308,8 +308,8 @@ namespace FenroRo.ViewModels
 
                 foreach (var item in searchByTypes)
                 {
-                    var eum = new SearchByList { Name = item };
-                    SearchByLists.Add(eum);
+                    var pickerItem = new SearchByList { Name = item };
+                    SearchByLists.Add(pickerItem);
                 }
             }
 
@@ -323,7 +323,7 @@ namespace FenroRo.ViewModels
             SelectedProvider = null;
             SelectedTransStatus = null;
             SelectedGroupBy = null;
-            EumList();
+            EnumList();
             // Reset uses a 30-day window, while the initial field value uses 90 days, so a reset
             // does not restore the starting range.
             SelectedDateFrom = DateTime.Today.AddDays(-30);

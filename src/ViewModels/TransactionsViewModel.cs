@@ -101,23 +101,23 @@ namespace FenroRo.ViewModels
             // The earliest date the pickers allow is six months before today.
             _MinDate = DateTime.Today.AddMonths(-6);
 
-            DateTime NextMriDate = DateTime.Today;
-            NextMriDate = NextMriDate.AddDays(1);
+            DateTime NextMidnight = DateTime.Today;
+            NextMidnight = NextMidnight.AddDays(1);
             // MaxDate is today at 23:59:59.999, so the whole of today can be picked but no later
             // day.
-            _MaxDate = NextMriDate.AddMilliseconds(-1);
+            _MaxDate = NextMidnight.AddMilliseconds(-1);
             // The default range is the last 30 days up to and including today.
             selectedDateFrom = DateTime.Today.AddDays(-30);
             selectedDateTo = DateTime.Today;
 
             // Today.TimeOfDay is always zero, so the default start time is 00:00:00.
             _SelectedTimeFrom = DateTime.Today.TimeOfDay;
-            DateTime NextMrigTimeFrom = DateTime.Today;
-            NextMrigTimeFrom = NextMrigTimeFrom.AddDays(1);
-            NextMrigTimeFrom = NextMrigTimeFrom.AddMilliseconds(-1);
+            DateTime EndOfDay = DateTime.Today;
+            EndOfDay = EndOfDay.AddDays(1);
+            EndOfDay = EndOfDay.AddMilliseconds(-1);
             // The default end time is 23:59:59.999, which is one millisecond before the next
             // midnight.
-            _SelectedTimeTo = NextMrigTimeFrom.TimeOfDay;
+            _SelectedTimeTo = EndOfDay.TimeOfDay;
             #endregion
             TransactionTypes = new ObservableCollection<TransactionTypeList>();
             ServiceLists = new ObservableCollection<ServiceList>();
@@ -155,7 +155,7 @@ namespace FenroRo.ViewModels
                 IsP2pRole();
 
                 IsBusy = true;
-                EumList();
+                EnumList();
                 // The startup and refresh list shows only one page of 50 rows. Filter asks for up
                 // to 20000.
                 RequestParams requestParams = new()
@@ -212,7 +212,7 @@ namespace FenroRo.ViewModels
             try
             {
                 IsBusy = true;
-                EumList();
+                EnumList();
                 // A page this large is meant to return every match in one request, because the
                 // list has no paging of its own.
                 RequestParams requestParams = new()
@@ -269,7 +269,7 @@ namespace FenroRo.ViewModels
                 if (SelectedTransType is not null)
                 {
                     TransactionType transactionType;
-                    // The names come from Enum.GetNames in EumList, so they normally parse back. A
+                    // The names come from Enum.GetNames in EnumList, so they normally parse back. A
                     // failed parse would send the enum's default value as a filter.
                     Enum.TryParse<TransactionType>(SelectedTransType.Name, true, out transactionType);
                     requestParams.TransactionType = transactionType;
@@ -361,15 +361,15 @@ namespace FenroRo.ViewModels
             SelectedSearchBy = null;
 
             // Called only so the picker sources exist. It adds nothing once they are filled.
-            EumList();
+            EnumList();
             SelectedDateFrom = DateTime.Today.AddDays(-30);
             SelectedDateTo = DateTime.Today;
 
             SelectedTimeFrom = DateTime.Today.TimeOfDay;
-            DateTime NextMrigTimeFrom = DateTime.Today;
-            NextMrigTimeFrom = NextMrigTimeFrom.AddDays(1);
-            NextMrigTimeFrom = NextMrigTimeFrom.AddMilliseconds(-1);
-            SelectedTimeTo = NextMrigTimeFrom.TimeOfDay;
+            DateTime EndOfDay = DateTime.Today;
+            EndOfDay = EndOfDay.AddDays(1);
+            EndOfDay = EndOfDay.AddMilliseconds(-1);
+            SelectedTimeTo = EndOfDay.TimeOfDay;
 
             SearchText = "";
 
@@ -434,16 +434,16 @@ namespace FenroRo.ViewModels
         /// calls do nothing, so the lists are never duplicated. Filter depends on these names to
         /// parse back to enum values.
         /// </summary>
-        private async void EumList()
+        private async void EnumList()
         {
             if (TransactionTypes.Count == 0)
             {
-                string[] arrSearchCode = Enum.GetNames(typeof(TransactionType));
-                foreach (string searchCode in arrSearchCode)
+                string[] names = Enum.GetNames(typeof(TransactionType));
+                foreach (string name in names)
                 {
                     TransactionTypeList transactionTypeList = new()
                     {
-                        Name = searchCode
+                        Name = name
                     };
                     TransactionTypes.Add(transactionTypeList);
                 }
@@ -451,60 +451,60 @@ namespace FenroRo.ViewModels
 
             if (ServiceLists.Count == 0)
             {
-                string[] arrSearchCode = Enum.GetNames(typeof(Service));
-                foreach (string searchCode in arrSearchCode)
+                string[] names = Enum.GetNames(typeof(Service));
+                foreach (string name in names)
                 {
                     ServiceList serviceList = new()
                     {
-                        Name = searchCode
+                        Name = name
                     };
                     ServiceLists.Add(serviceList);
                 }
             }
             if (ProviderLists.Count == 0)
             {
-                string[] arrSearchCode = Enum.GetNames(typeof(Provider));
-                foreach (string searchCode in arrSearchCode)
+                string[] names = Enum.GetNames(typeof(Provider));
+                foreach (string name in names)
                 {
                     ProviderList providerList = new()
                     {
-                        Name = searchCode
+                        Name = name
                     };
                     ProviderLists.Add(providerList);
                 }
             }
             if (TransStatusTypeLists.Count == 0)
             {
-                string[] arrSearchCode = Enum.GetNames(typeof(TransStatus));
-                foreach (string searchCode in arrSearchCode)
+                string[] names = Enum.GetNames(typeof(TransStatus));
+                foreach (string name in names)
                 {
                     TransStatusTypeList transStatusTypeList = new()
                     {
-                        Name = searchCode
+                        Name = name
                     };
                     TransStatusTypeLists.Add(transStatusTypeList);
                 }
             }
             if (GroupByLists.Count == 0)
             {
-                string[] arrSearchCode = Enum.GetNames(typeof(GroupBy));
-                foreach (string searchCode in arrSearchCode)
+                string[] names = Enum.GetNames(typeof(GroupBy));
+                foreach (string name in names)
                 {
                     GroupByList groupByList = new()
                     {
-                        Name = searchCode
+                        Name = name
                     };
                     GroupByLists.Add(groupByList);
                 }
             }
             if (SearchByLists.Count == 0)
             {
-                string[] arrSearchCode = Enum.GetNames(typeof(SearchBy));
-                foreach (string searchCode in arrSearchCode)
+                string[] names = Enum.GetNames(typeof(SearchBy));
+                foreach (string name in names)
                 {
                     SearchByList searchByList = new()
                     {
-                        Name = searchCode
+                        Name = name
                     };
                     SearchByLists.Add(searchByList);
                 }

@@ -28,10 +28,10 @@ namespace FenroRo.ViewModels.Authy
                 var response = JsonConvert.DeserializeObject<ResponseTokenDto>(val);
                 var handler = new JwtSecurityTokenHandler();
                 // The token is only read, not validated; just its expiry time is used below.
-                var tokenStr = handler.ReadToken(response.AccessToken) as JwtSecurityToken;
+                var jwtSecurityToken = handler.ReadToken(response.AccessToken) as JwtSecurityToken;
 
                 // ValidTo is in UTC, so it is compared with UtcNow.
-                if (tokenStr.ValidTo < DateTime.UtcNow)
+                if (jwtSecurityToken.ValidTo < DateTime.UtcNow)
                 {
                     await Shell.Current.DisplayAlert("User session expired", "Please login again", "OK");
                     await Shell.Current.GoToAsync($"//LoginPage");

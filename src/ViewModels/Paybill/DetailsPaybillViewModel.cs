@@ -78,8 +78,8 @@ public partial class DetailsPaybillViewModel : BaseViewModel
                 IsRefreshing = true;
                 PaybillNoId = DetailedPaybillDto.Id;
                 UpdatePaybillDto detailedUpdatePaybillDto = _mapper.Map<UpdatePaybillDto>(DetailedPaybillDto);
-                var txn = await _paybillService.EditPaybill(detailedUpdatePaybillDto);
-                await Shell.Current.DisplayAlert("Response", $"{txn.Message}", "OK");
+                var response = await _paybillService.EditPaybill(detailedUpdatePaybillDto);
+                await Shell.Current.DisplayAlert("Response", $"{response.Message}", "OK");
                 // Fetched here rather than through PaybillDetail, which would stop at IsBusy, still true.
                 DetailedPaybillDto = await _paybillService.PaybillDetails(DetailedPaybillDto.Id);
 

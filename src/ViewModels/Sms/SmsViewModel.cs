@@ -362,8 +362,8 @@ public partial class SmsViewModel : BaseViewModel
             // Answering No leaves the backend untouched.
             if (!action) return;
            
-            var txn = await _transactionService.EditTxn(model);
-            await Shell.Current.DisplayAlert("Response", txn.Message ?? "", "OK");
+            var response = await _transactionService.EditTxn(model);
+            await Shell.Current.DisplayAlert("Response", response.Message ?? "", "OK");
         }
 
         catch (Exception ex)

@@ -44,12 +44,12 @@ public partial  class VendorsViewModel : BaseViewModel
             try
             {
                 IsBusy = true;
-                var readTask = await _vendorService.Vendors();
+                var vendorList = await _vendorService.Vendors();
 
                
                 // A null list is read as no permission, while an empty list simply leaves the
                 // current items in place.
-                if (readTask == null)
+                if (vendorList == null)
                 {
                     await Shell.Current.DisplayAlert("Error", "Not Authorize to view this page", "OK");
                 }
@@ -57,14 +57,14 @@ public partial  class VendorsViewModel : BaseViewModel
                 {
                     // Clearing only on a non-empty result keeps old vendors shown when the service
                     // returns none.
-                    if (readTask.Count != 0)
+                    if (vendorList.Count != 0)
                     {
                         Vendors.Clear();
                     }
 
 
-                    foreach (var report in readTask)
-                        Vendors.Add(report);
+                    foreach (var vendor in vendorList)
+                        Vendors.Add(vendor);
 
 
                 }
