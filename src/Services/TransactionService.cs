@@ -34,7 +34,6 @@ namespace FenroRo.Services
             // address this call sets up.
             await App.CheckLoginStatus(client);
 
-            var transactionlist = new List<DetailedTransactionDto>();
             using var httpResponse = await client.GetAsync($"/api/Transaction/search?MName=" + WebUtility.UrlEncode(searchParam.MName) + "&MNumber=" + WebUtility.UrlEncode(searchParam.MNumber));
             if (httpResponse.IsSuccessStatusCode)
             {
@@ -151,7 +150,6 @@ namespace FenroRo.Services
             using var client = new HttpClient();
             await App.CheckLoginStatus(client);
 
-            var transactionlist = new List<DetailedTransactionDto>();
             // Dates are sent to the minute, so seconds are dropped; for example 2:05:59 becomes
             // "T02:05".
             using var httpResponse = await client.GetAsync($"/api/Transaction/MobiAppGetAllTransactionsPagedSorted?" +

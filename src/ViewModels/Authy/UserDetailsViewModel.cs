@@ -26,7 +26,6 @@ namespace FenroRo.ViewModels.Authy
         {
             _mapper = mapper;
             _userService = userService;
-            // Started without awaiting, so the constructor does not wait for the role check.
             IsAdminRole();
         }
 
